@@ -1,5 +1,5 @@
 using MainPanel.Code;
-using MainPanel.SetParameter;
+using static MainPanel.SetParameter;
 using System;
 using System.Drawing;
 using System.Linq;

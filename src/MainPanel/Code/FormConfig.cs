@@ -673,6 +673,40 @@ namespace MainPanel.Code
         }
 
         /// <summary>
+        /// Command buttons write Mbvalue to MbAddr. The form name chooses the table as in
+        /// Cmbx_SelectionChangeCommitted, and the button's Tag is its index there. A caption that
+        /// is one half of a BtChangeStr pair swaps to the other half.
+        /// </summary>
+        public void Bt_Click(object sender, EventArgs e)
+        {
+            Button bt = (Button)sender;
+            UserContrlHandle.ButtonConfig[] BtMbArray;
+            if ((ModbusRW.sp.IsOpen) || (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected))
+            {
+                switch (bt.FindForm().Name)
+                {
+                    case "SportControl":
+                        BtMbArray = UserContrlHandle.SportCtrlForm_BtMbArr;
+                        break;
+                    case "TSeries":
+                        BtMbArray = UserContrlHandle.TSeriesForm_BtMbArr;
+                        break;
+                    default:
+                        BtMbArray = UserContrlHandle.MonitorForm_BtMbArr;
+                        break;
+                }
+                UserContrlHandle.ButtonConfig btcfg = BtMbArray[Convert.ToInt32(bt.Tag)];
+                ModbusRW.MbData[btcfg.MbAddr] = (ushort)btcfg.Mbvalue;
+                ModbusRW.modbusRWcs.WriteRegister(btcfg.MbAddr, btcfg.Mbvalue);
+                int idx = Array.IndexOf(SportControl.BtChangeStr, bt.Text);
+                if (idx >= 0)
+                {
+                    bt.Text = SportControl.BtChangeStr[idx ^ 1];
+                }
+            }
+        }
+
+        /// <summary>
         /// This is a busy wait that blocks the calling thread, including the UI thread, and uses a
         /// full CPU core. Math.Abs keeps the loop finite when TickCount wraps around.
         /// </summary>

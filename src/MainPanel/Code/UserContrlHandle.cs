@@ -41,6 +41,15 @@ namespace MainPanel.Code
             public static bool AutoUpdate = true;
         }
 
+        public class MultyLanguage //语言编号，与 SpecialFunConfig.Language 相同
+        {
+            public const int Language_CHN = 0;
+            public const int Language_TW = 1;
+            public const int Language_EN = 2;
+            public const int Language_KOREAN = 3;
+            public const int Language_JAP = 4;
+        }
+
         public static DataGridView[] autoDtGrdGroup;
         public static Button[] autoBtGroup;
         public static Label[] autoLblGroup;
