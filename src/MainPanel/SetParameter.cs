@@ -25,7 +25,8 @@ namespace MainPanel
             LanguageToolStripMenuItem, CNToolStripMenuItem, TcToolStripMenuItem, EnToolStripMenuItem, KrToolStripMenuItem,
             SoftToolStripMenuItem, SoftUpdateToolStripMenuItem, FirmwareUpdateToolStripMenuItem, AdministratorToolStripMenuItem, ConnectusToolStripMenuItem;
         public Button Uploadbt, DownLoadbt, SaveParabt, Restorebt, ReadSinglebt, WriteSinglebt, Savebt, Importbt, Scopebt;
-        public TextBox DriverNametxb, versiontxb, ShowMsgtxb;
+        public TextBox DriverNametxb, versiontxb;
+        public MsgTextBox ShowMsgtxb;
         public NumericUpDown deviceAddrNumerUpd;
         public Label label1, label2, label3, label4, label5, label6;
         public Panel panel1, panel2, panel3;
@@ -308,6 +309,20 @@ namespace MainPanel
             ofd.Filter = "参数文件(*.txt)|*.txt";
             if (ofd.ShowDialog() == DialogResult.OK)
                 ModbusRW.modbusRWcs.ImportFile(ofd.FileName);
+        }
+    }
+
+    /// <summary>
+    /// 通讯日志：通讯在工作线程上进行，写入的文字转到日志框所在的界面线程上添加。
+    /// </summary>
+    public class MsgTextBox : TextBox
+    {
+        public new void AppendText(string text)
+        {
+            if (InvokeRequired)
+                BeginInvoke(new Action<string>(base.AppendText), text);
+            else
+                base.AppendText(text);
         }
     }
 }

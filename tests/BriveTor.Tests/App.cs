@@ -100,9 +100,12 @@ namespace BriveTor.Tests
         {
             Ui(() =>
             {
+                Main.Conntool.PerformClick();
                 CommunicationSetting c = CommunicationSetting.CommunicationHandle;
+                c.tabControl1.SelectedTab = c.tabPage1;
                 if (ModbusRW.sp.IsOpen)
                     c.OpenPortbt.PerformClick();
+                c.tabControl1.SelectedTab = c.tabPage2;
                 if (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected)
                     c.IPConbt.PerformClick();
                 Main.deviceAddrNumerUpd.Value = 1;
@@ -116,7 +119,9 @@ namespace BriveTor.Tests
             Disconnect();
             Ui(() =>
             {
+                Main.Conntool.PerformClick();
                 CommunicationSetting c = CommunicationSetting.CommunicationHandle;
+                c.tabControl1.SelectedTab = c.tabPage2;
                 c.IpAddrtxb.Text = "127.0.0.1";
                 c.Porttxb.Text = Drive.Port.ToString();
                 c.IPConbt.PerformClick();
@@ -131,7 +136,9 @@ namespace BriveTor.Tests
             Disconnect();
             Ui(() =>
             {
+                Main.Conntool.PerformClick();
                 CommunicationSetting c = CommunicationSetting.CommunicationHandle;
+                c.tabControl1.SelectedTab = c.tabPage1;
                 c.portComboBox.Text = Drive.Pty;
                 c.baudRateComboBox.Text = "115200";
                 c.OpenPortbt.PerformClick();

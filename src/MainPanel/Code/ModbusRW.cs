@@ -1037,6 +1037,10 @@ namespace MainPanel.Code
                         return UNKOWNERROR;
                     }
                 }
+                else if (sockClient != null && sockClient.Connected)
+                {
+                    return WriteMultipleFiles(RegisterAddr, writeCount, Array.ConvertAll(data, v => (Int16)v));
+                }
             }
             catch (System.TimeoutException ex)
             {
@@ -1430,9 +1434,9 @@ namespace MainPanel.Code
         }
 
         /// <summary>
-        /// Clears MbData, reads every block, and on success starts the form update through the
-        /// delegate's BeginInvoke, which runs it on a thread-pool thread. A read error returns with
-        /// current_err negative and no update.
+        /// Clears MbData, reads every block, and on success queues the form update on the main
+        /// window's thread through its BeginInvoke. A read error returns with current_err negative
+        /// and no update.
         /// </summary>
         public  void Task_ReadAllReg()
         {
@@ -1446,7 +1450,7 @@ namespace MainPanel.Code
                  {           
                      if( (current_err = ReadAllReg(AllRegister))<0)
                          return;
-                     rdAllRegEnd.BeginInvoke(null, null);       
+                     SetParameter.SetParameterHandle.BeginInvoke(rdAllRegEnd);
                  }
             }
             catch (System.Exception ex)
