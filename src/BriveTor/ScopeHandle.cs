@@ -18,7 +18,7 @@ namespace BriveTor
 
         public MenuStrip menuStrip1;
         public ToolStripMenuItem CurrentStepToolStripMenuItem, SingleSamToolStripMenuItem, CircleSamToolStripMenuItem, StopSamToolStripMenuItem, ShortCutToolStripMenuItem;
-        public ZedGraphControl ScopeZgp;
+        public ScopeGraph ScopeZgp;
         public GroupBox groupBox1, groupBox2;
         public ComboBox comboBox1, comboBox2;
         public NumericUpDown SamNumUpd, numericUpDown1, numericUpDown2;
@@ -69,6 +69,28 @@ namespace BriveTor
             CircleSamToolStripMenuItem.Click += (s, e) => { ScopePaint.MultiplySample = true; new Thread(ScopePaint.ScopePaintHandle.SampleSet) { IsBackground = true }.Start(); };
             StopSamToolStripMenuItem.Click += (s, e) => ScopePaint.Sampleflag = false;
             numericUpDown2.ValueChanged += (s, e) => ScopePaint.ScopePaintHandle.SetSampleRate();
+        }
+    }
+
+    /// <summary>
+    /// 示波器图表：连续采样在工作线程上绘图，坐标计算与刷新转到图表所在的界面线程上进行。
+    /// </summary>
+    public class ScopeGraph : ZedGraphControl
+    {
+        public override void AxisChange()
+        {
+            if (InvokeRequired)
+                Invoke(new Action(() => base.AxisChange()));
+            else
+                base.AxisChange();
+        }
+
+        public override void Refresh()
+        {
+            if (InvokeRequired)
+                Invoke(new Action(() => base.Refresh()));
+            else
+                base.Refresh();
         }
     }
 }

@@ -9,11 +9,12 @@ namespace BriveTor.Tests
 {
     public class ConnectionTests
     {
-        DataGridView grid = App.Main.dataGridView1;
+        DataGridView grid;
 
         public ConnectionTests()
         {
             App.Start();
+            grid = App.Main.dataGridView1;
             App.LoadProduct("RS", "RS400");
             App.Drive.Reset();
             App.Ui(() => App.Main.ShowMsgtxb.Clear());

@@ -9,11 +9,12 @@ namespace BriveTor.Tests
 {
     public class MotionTests
     {
-        SportControl motion = SportControl.sportControlHandle;
+        SportControl motion;
 
         public MotionTests()
         {
             App.Start();
+            motion = SportControl.sportControlHandle;
             App.LoadProduct("RS", "RS400");
             App.Drive.Reset();
             App.ConnectTcp();
