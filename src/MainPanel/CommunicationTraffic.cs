@@ -19,7 +19,7 @@ namespace MainPanel
         public Button button2, button3;
         public CheckBox checkBox1;
         public DataGridView dataGridView1;
-        public string[] filePath = new string[2];
+        private string[] filePath = new string[2];
 
         public CommunicationTraffic()
         {
@@ -60,7 +60,7 @@ namespace MainPanel
         }
 
         //按地址列出两个文件的值，不同的行标红
-        public void CompareFile()
+        private void CompareFile()
         {
             SortedDictionary<int, string[]> rows = new SortedDictionary<int, string[]>();
             for (int f = 0; f < 2; f++)

@@ -275,10 +275,15 @@ namespace MainPanel
             ModbusRW.modbusRWcs.Task_ReadAllReg_UpdateForm();
         }
 
-        //参数文件：每个寄存器一行 "功能@产品型号:P[地址]=数值"，与 ModbusRW.ImportFile 的格式相同
-        public void SaveParaFile(string path)
+        //保存参数文件：每个寄存器一行 "功能@产品型号:P[地址]=数值"，与 ModbusRW.ImportFile 的格式相同
+        private void Savebt_Click(object sender, EventArgs e)
         {
-            using (StreamWriter sw = new StreamWriter(path, false, Encoding.Default))
+            SaveFileDialog sfd = new SaveFileDialog();
+            sfd.Filter = "参数文件(*.txt)|*.txt";
+            sfd.FileName = DriverNametxb.Text;
+            if (sfd.ShowDialog() != DialogResult.OK)
+                return;
+            using (StreamWriter sw = new StreamWriter(sfd.FileName, false, Encoding.Default))
             {
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
@@ -292,15 +297,6 @@ namespace MainPanel
                         sw.WriteLine(head + (addr + 1) + "]=" + ModbusRW.MbData[addr + 1]);
                 }
             }
-        }
-
-        private void Savebt_Click(object sender, EventArgs e)
-        {
-            SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = "参数文件(*.txt)|*.txt";
-            sfd.FileName = DriverNametxb.Text;
-            if (sfd.ShowDialog() == DialogResult.OK)
-                SaveParaFile(sfd.FileName);
         }
 
         private void Importbt_Click(object sender, EventArgs e)

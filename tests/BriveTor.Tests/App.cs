@@ -168,20 +168,47 @@ namespace BriveTor.Tests
 
         public static string Log { get { return Ui(() => Main.ShowMsgtxb.Text); } }
 
+        //对话框出现时按顺序执行的应答 (文件对话框、管理员登录)
+        static readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
+
+        public static void Answer(Action<Form> answer)
+        {
+            lock (Answers) Answers.Enqueue(answer);
+        }
+
+        //在文件对话框中输入文件名并确定
+        public static void AnswerFile(string path)
+        {
+            Answer(f =>
+            {
+                object dialog = f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).PerformClick();
+            });
+        }
+
         static void CloseDialogs()
         {
             while (true)
             {
                 Thread.Sleep(100);
                 Form[] forms;
-                try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
+                try { forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray(); }
                 catch (InvalidOperationException) { continue; }
-                foreach (Form f in forms.Where(f => f.GetType().Name == "MessageBoxForm"))
+                Form[] boxes = forms.Where(f => f.GetType().Name == "MessageBoxForm").ToArray();
+                foreach (Form f in boxes)
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                     lock (Messages) Messages.Add(text != null ? (string)text.GetValue(f) : f.Text);
-                    try { f.Invoke(new Action(f.Close)); } catch (Exception) { }
+                    try { f.BeginInvoke(new Action(f.Close)); } catch (Exception) { }
                 }
+                Form dialog = forms.FirstOrDefault(f => f.GetType().Name == "DialogForm" || f is AdministratorEnter);
+                if (boxes.Length > 0 || dialog == null || Answers.Count == 0)
+                    continue;
+                Action<Form> answer;
+                lock (Answers) answer = Answers.Dequeue();
+                dialog.BeginInvoke(new Action(() => answer(dialog)));
+                Thread.Sleep(300);
             }
         }
     }

@@ -128,14 +128,17 @@ namespace BriveTor.Tests
             App.ConnectTcp();
             App.Drive[3] = 555;
             App.ReadAll();
-            App.Ui(() => App.Main.SaveParaFile(path));
+            File.Delete(path);
+            App.AnswerFile(path);
+            App.Ui(() => App.Main.Savebt.PerformClick());
             string[] lines = File.ReadAllLines(path);
             Assert.Contains("控制模式@RS400:P[0]=1", lines);
             Assert.Contains("每转指令脉冲数@RS400:P[6]=2", lines);
             Assert.Equal(14, lines.Length);
 
             App.Drive[3] = 1;
-            App.Ui(() => ModbusRW.modbusRWcs.ImportFile(path));
+            App.AnswerFile(path);
+            App.Ui(() => App.Main.Importbt.PerformClick());
             App.WaitFor(() => App.Main.ShowMsgtxb.Text.Contains("下载完成,保存成功"), 30000);
             Assert.Equal(555, App.Drive[3]);
             Assert.Empty(App.Errors);

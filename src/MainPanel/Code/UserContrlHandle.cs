@@ -2629,7 +2629,7 @@ namespace MainPanel.Code
             string filepath = null;
             string prepdfname = ""; string pdfname = "";
             // Separators written as "//" are accepted by Windows paths.
-            filepath = Application.StartupPath + "// UserManual";
+            filepath = Application.StartupPath + "//UserManual";
             try
             {
                 if (!Directory.Exists(filepath))
