@@ -41,9 +41,9 @@ namespace BriveTor
             Name = "TSeries";
             Text = "T系列";
             FormBorderStyle = FormBorderStyle.None;
-            ClientSize = new Size(780, 520);
+            ClientSize = new Size(780, 430);
 
-            tabControl1.SetBounds(4, 4, 772, 330);
+            tabControl1.SetBounds(4, 4, 772, 250);
             tabPage1.Text = "功能设置"; tabPage2.Text = "参数设置"; tabPage3.Text = "高级设置";
             tabControl1.TabPages.AddRange(new TabPage[] { tabPage1, tabPage2, tabPage3 });
             groupBox4.Dock = DockStyle.Fill; tabPage1.Controls.Add(groupBox4);
@@ -57,11 +57,11 @@ namespace BriveTor
             FormLayout.Pairs(groupBox6, 3, label31, textBox20, label32, textBox21, label33, textBox22, label34, textBox23, label35, textBox24, label36, textBox25,
                 label37, textBox26, label38, textBox27, label39, textBox28, label40, textBox29, label41, textBox30, label42, textBox31);
 
-            groupBox1.Text = "状态"; groupBox1.SetBounds(4, 340, 256, 176);
+            groupBox1.Text = "状态"; groupBox1.SetBounds(4, 258, 256, 168);
             FormLayout.Pairs(groupBox1, 1, label26, textBox15, label27, textBox16, label28, textBox17, label29, textBox18, label30, textBox19);
-            groupBox2.Text = "运行模式"; groupBox2.SetBounds(264, 340, 256, 176);
+            groupBox2.Text = "运行模式"; groupBox2.SetBounds(264, 258, 256, 168);
             FormLayout.Pairs(groupBox2, 1, null, radioButton1, null, radioButton2, null, radioButton3, null, radioButton4);
-            groupBox3.Text = "操作"; groupBox3.SetBounds(524, 340, 252, 176);
+            groupBox3.Text = "操作"; groupBox3.SetBounds(524, 258, 252, 168);
             FormLayout.Pairs(groupBox3, 1, null, button1, null, button2, null, button3, null, button4, null, button5);
             Controls.AddRange(new Control[] { tabControl1, groupBox1, groupBox2, groupBox3 });
 

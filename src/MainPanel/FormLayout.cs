@@ -41,7 +41,7 @@ namespace MainPanel
                     pairs[2 * i].SetBounds(x, y + 3, 120, 20);
                     parent.Controls.Add(pairs[2 * i]);
                 }
-                pairs[2 * i + 1].SetBounds(x + 125, y, 110, 22);
+                pairs[2 * i + 1].SetBounds(x + 125, y, 110, pairs[2 * i + 1] is Button ? 26 : pairs[2 * i + 1] is PictureBox ? 22 : pairs[2 * i + 1].Height);
                 parent.Controls.Add(pairs[2 * i + 1]);
             }
         }

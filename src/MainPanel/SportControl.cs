@@ -79,6 +79,7 @@ namespace MainPanel
                 funCmb[i].SetBounds(x + 115, y, 140, 22);
                 polBt[i].SetBounds(x + 260, y, 50, 24);
                 polBt[i].Text = "极性";
+                polBt[i].ForeColor = Color.White;
                 polBt[i].Click += (s, e) => FormConfig.formConfig.Cmbx_SelectionChangeCommitted(s, e);
                 tabPage1.Controls.AddRange(new Control[] { funLbl[i], funCmb[i], polBt[i] });
             }
