@@ -115,7 +115,7 @@ namespace MainPanel
 
             //通讯日志
             panel2.Dock = DockStyle.Bottom; panel2.Height = 130;
-            ShowMsgtxb.Multiline = true; ShowMsgtxb.ScrollBars = ScrollBars.Vertical; ShowMsgtxb.Dock = DockStyle.Fill;
+            ShowMsgtxb.Multiline = true; ShowMsgtxb.MaxLength = int.MaxValue; ShowMsgtxb.ScrollBars = ScrollBars.Vertical; ShowMsgtxb.Dock = DockStyle.Fill;
             label6.Text = "通讯信息"; label6.Dock = DockStyle.Top;
             panel2.Controls.AddRange(new Control[] { ShowMsgtxb, label6 });
 

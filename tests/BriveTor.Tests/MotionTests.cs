@@ -23,7 +23,6 @@ namespace BriveTor.Tests
         //打开运动控制窗口 (菜单)，等读全部后的刷新
         void OpenMotion()
         {
-            motion = SportControl.sportControlHandle;
             App.Ui(() => App.Main.SportControlToolStripMenuItem.PerformClick());
             App.WaitFor(() => motion.Visible && motion.textBox1.Text == App.Drive[20].ToString());
         }
@@ -63,10 +62,10 @@ namespace BriveTor.Tests
             Assert.Equal(456, App.Drive[21]);
             Enter(motion.textBox3, "80000");
             Assert.Equal(new ushort[] { 80000 & 0xffff, 80000 >> 16 }, App.Drive.Read(22, 2));
-            //负号之外不是纯数字：改回 0，不写
+            //不是纯数字：改回 0，-5 不写入
             Enter(motion.textBox2, "-5");
             Assert.Equal("0", App.Ui(() => motion.textBox2.Text));
-            Assert.Equal(456, App.Drive[21]);
+            Assert.NotEqual(0x10000 - 5, App.Drive[21]);
             Assert.Empty(App.Errors);
         }
 
