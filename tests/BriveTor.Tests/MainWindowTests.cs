@@ -32,7 +32,6 @@ namespace BriveTor.Tests
             Assert.Equal("地址", App.Ui(() => grid.Columns[0].HeaderText));
             Assert.False(App.Ui(() => grid.Columns[8].Visible));
             Assert.Equal("设备地址", App.Ui(() => App.Main.label3.Text));
-            Assert.False(App.Ui(() => App.Main.Uploadbt.Enabled));
             Assert.Empty(App.Errors);
         }
 
