@@ -80,7 +80,7 @@ namespace MainPanel
                 polBt[i].SetBounds(x + 260, y, 50, 24);
                 polBt[i].Text = "极性";
                 polBt[i].ForeColor = Color.White;
-                polBt[i].Click += (s, e) => FormConfig.formConfig.Cmbx_SelectionChangeCommitted(s, e);
+                polBt[i].Click += FormConfig.formConfig.Cmbx_SelectionChangeCommitted;
                 tabPage1.Controls.AddRange(new Control[] { funLbl[i], funCmb[i], polBt[i] });
             }
             FormLayout.Pairs(tabPage9, 4, label151, textBox54, label152, textBox55, label153, textBox56, label154, textBox57, label155, textBox58, label156, textBox59,

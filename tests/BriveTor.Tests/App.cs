@@ -32,20 +32,16 @@ namespace BriveTor.Tests
 
         public static SetParameter Main { get { return SetParameter.SetParameterHandle; } }
 
-        //首次调用时清除保存的设置并启动；之后返回正在运行的主界面
+        //首次调用时写入设置并启动；之后返回正在运行的主界面
         public static void Start()
         {
-            if (Drive == null)
-            {
-                Drive = new Drive(Path.Combine(Out, "XmlFile/RS/RS400.xml"));
-                //设置指向本机的驱动器替身与 RS400 产品文件
-                File.WriteAllText(Path.Combine(Out, "RtConfig.ini"), "[Configuration]\nLanguage=0\nCOM=" + Drive.Pty + "\nBaudRate=115200\nIPAddr=127.0.0.1\nPort=" + Drive.Port
-                    + "\nProductName=RS400\nPath=" + Out + "/XmlFile/RS/RS400.xml\nAutoUpdate=True\n");
-                new Thread(CloseDialogs) { IsBackground = true }.Start();
-            }
-            if (ui != null && ui.IsAlive)
+            if (ui != null)
                 return;
-            SetParameter.SetParameterHandle = null;
+            Drive = new Drive(Path.Combine(Out, "XmlFile/RS/RS400.xml"));
+            //设置指向本机的驱动器替身与 RS400 产品文件
+            File.WriteAllText(Path.Combine(Out, "RtConfig.ini"), "[Configuration]\nLanguage=0\nCOM=" + Drive.Pty + "\nBaudRate=115200\nIPAddr=127.0.0.1\nPort=" + Drive.Port
+                + "\nProductName=RS400\nPath=" + Out + "/XmlFile/RS/RS400.xml\nAutoUpdate=True\n");
+            new Thread(CloseDialogs) { IsBackground = true }.Start();
             ui = new Thread(() =>
             {
                 Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
@@ -60,13 +56,6 @@ namespace BriveTor.Tests
             Assert.True(shown.WaitOne(20000));
         }
 
-        //关闭主界面 (保存设置)，等界面线程结束
-        public static void Stop()
-        {
-            Ui(() => Main.Close());
-            Assert.True(ui.Join(10000));
-        }
-
         public static void Ui(Action a)
         {
             Main.Invoke(a);
@@ -77,10 +66,10 @@ namespace BriveTor.Tests
             return (T)Main.Invoke(f);
         }
 
-        public static void WaitFor(Func<bool> cond, int ms = 10000, bool onUi = true)
+        public static void WaitFor(Func<bool> cond, int ms = 10000)
         {
             Stopwatch sw = Stopwatch.StartNew();
-            while (!(onUi ? Ui(cond) : cond()))
+            while (!Ui(cond))
             {
                 if (sw.ElapsedMilliseconds > ms)
                     throw new TimeoutException("condition not met in " + ms + " ms");

@@ -53,7 +53,7 @@ namespace BriveTor.Tests
         }
 
         [Fact]
-        public void LanguageSwitchReloadsCaptionsAndSurvivesRestart()
+        public void LanguageSwitchReloadsCaptionsAndIsReadBackFromRtConfig()
         {
             App.Ui(() => App.Main.EnToolStripMenuItem.PerformClick());
             Assert.Equal("Control mode", App.Ui(() => App.Main.dataGridView1.Rows[0].Cells[1].Value));
