@@ -138,6 +138,7 @@ namespace MainPanel
                     : int.TryParse(Convert.ToString(row.Cells[1].Value), out code) && value == code;
                 row.DefaultCellStyle.BackColor = alarm ? Color.Red : Color.White;
             }
+            dataGridView2.Invalidate();
             //IO 指示灯
             foreach (Control lamp in Iostategbx.Controls)
             {

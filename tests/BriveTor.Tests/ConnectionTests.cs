@@ -98,8 +98,10 @@ namespace BriveTor.Tests
             App.ReadAll();
             Edit(3, "4321");
             Edit(6, "-5");
-            App.Ui(() => App.Main.DownLoadbt.PerformClick());
+            ProgressBarHandle progress = App.Ui(() => { App.Main.DownLoadbt.PerformClick(); return Application.OpenForms.OfType<ProgressBarHandle>().Single(); });
             App.WaitFor(() => App.Main.ShowMsgtxb.Text.Contains("下载完成,保存成功"), 30000);
+            //下载结束后进度窗口已关闭
+            Assert.True(App.Ui(() => progress.IsDisposed && !progress.Visible));
             Assert.Equal(4321, App.Drive[3]);
             Assert.Equal(0xfffb, App.Drive[7]);
             Assert.EndsWith("01 06 00 64 00 01 ", App.Log.Replace("\r\n", "|").Split('|').Last(l => l.Contains("Tx:")));
