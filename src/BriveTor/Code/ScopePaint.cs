@@ -224,7 +224,6 @@ namespace BriveTor.Code
                             {
                                 stepFlag = false;
                                 ScopeHandle.scopeform.Cursor = Cursors.Default;
-                                // Language 4 has no case here, so it gets no timeout message.
                                 switch (SpecialFunConfig.Language)
                                 {
                                     case 0:
@@ -235,6 +234,7 @@ namespace BriveTor.Code
                                         break;
                                     case 2:
                                     case 3:
+                                    case 4:
                                         SetParameterHandle.ShowMsgtxb.AppendText("Sampling timeout" + "\r\n");
                                         break;
                                 }
@@ -318,6 +318,10 @@ namespace BriveTor.Code
                         }
                     }
 
+                    // 32-bit samples fill only the first dataLength entries, so the axes are
+                    // scaled over the plotted points alone.
+                    Array.Resize(ref registerValue, dataLength);
+                    Array.Resize(ref registerValue2, dataLength);
                     myPane.YAxis.Scale.Min = (double)registerValue.Min();
                     // The top is padded by 5 so a trace at its maximum is not drawn on the chart
                     // border.
@@ -356,8 +360,8 @@ namespace BriveTor.Code
                     PointPairList list2 = new PointPairList();
 
                     // Only dataLength points are plotted, each spaced by the drive's internal
-                    // sample period. With dataLength 150 the arrays sized samLength/2 must hold at
-                    // least 150 entries.
+                    // sample period. With dataLength 150 the time array sized samLength/2 must
+                    // hold at least 150 entries.
                     for (int i = 0; i < dataLength; i++)
                     {
                         time[i] = (double)XmltoScope.DriverInternalTime * i;
@@ -602,6 +606,8 @@ namespace BriveTor.Code
                             }
                         }
 
+                        Array.Resize(ref registerValue, dataLength);
+                        Array.Resize(ref registerValue2, dataLength);
                         myPane.YAxis.Scale.Min = (double)registerValue.Min();
                         myPane.YAxis.Scale.Max = (double)(registerValue.Max() + 5);
 
