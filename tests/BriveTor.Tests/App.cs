@@ -208,12 +208,13 @@ namespace BriveTor.Tests
     class Drive
     {
         public int Port;
-        public string Pty = Path.Combine(Path.GetTempPath(), "ttyBriveTorTest" + Process.GetCurrentProcess().Id);
+        public string Pty;
         Process proc;
         ushort tid;
 
-        public Drive(string xml)
+        public Drive(string xml, string pty = "ttyBriveTorTest")
         {
+            Pty = Path.Combine(Path.GetTempPath(), pty + Process.GetCurrentProcess().Id);
             proc = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}/stubs/drive.py\" --xml \"{1}\" --tcp 0 --pty \"{2}\"", App.Repo, xml, Pty))
             { UseShellExecute = false, RedirectStandardOutput = true });
             string ready = proc.StandardOutput.ReadLine();
@@ -248,6 +249,13 @@ namespace BriveTor.Tests
         {
             get { return Read(addr, 1)[0]; }
             set { Call(new byte[] { 6, (byte)(addr >> 8), (byte)addr, (byte)(value >> 8), (byte)value }); }
+        }
+
+        //驱动器断开 (进程结束，伪终端挂断)
+        public void Kill()
+        {
+            proc.Kill();
+            proc.WaitForExit();
         }
 
         //写恢复出厂寄存器，驱动器恢复全部默认值

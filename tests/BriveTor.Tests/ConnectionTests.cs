@@ -2,6 +2,8 @@ using MainPanel;
 using MainPanel.Code;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -175,12 +177,71 @@ namespace BriveTor.Tests
             App.WaitFor(() => App.Main.ShowMsgtxb.Text.EndsWith("通讯超时\r\n"), 20000);
             Assert.NotEqual("4444", Cell(2));
 
+            object before = Cell(2);
             App.ConnectTcp();
             App.Ui(() => App.Main.deviceAddrNumerUpd.Value = 5);
             App.Ui(() => App.Main.Uploadbt.PerformClick());
             App.WaitFor(() => App.Main.ShowMsgtxb.Text.Contains("数据丢失"), 20000);
+            //读失败：表格不刷新，不报成功
+            App.WaitFor(() => SetParameter.rdAllReg_Task.IsCompleted);
+            Assert.Equal(before, Cell(2));
+            Assert.DoesNotContain("全部参数读取成功", App.Log.Substring(App.Log.IndexOf("数据丢失")));
             Assert.Empty(App.Errors);
             App.Disconnect();
+        }
+
+        [Fact]
+        public void SilentTcpDeviceTimesOut()
+        {
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            App.Disconnect();
+            App.Ui(() =>
+            {
+                App.Main.Conntool.PerformClick();
+                CommunicationSetting.CommunicationHandle.tabControl1.SelectedTab = CommunicationSetting.CommunicationHandle.tabPage2;
+                CommunicationSetting.CommunicationHandle.IpAddrtxb.Text = "127.0.0.1";
+                CommunicationSetting.CommunicationHandle.Porttxb.Text = ((IPEndPoint)silent.LocalEndpoint).Port.ToString();
+                CommunicationSetting.CommunicationHandle.IPConbt.PerformClick();
+            });
+            using (Socket accepted = silent.AcceptSocket())
+            {
+                App.Ui(() => App.Main.Uploadbt.PerformClick());
+                App.WaitFor(() => App.Main.ShowMsgtxb.Text.EndsWith("通讯超时\r\n"), 5000);
+                App.Disconnect();
+            }
+            silent.Stop();
+            Assert.Empty(App.Errors);
+        }
+
+        [Fact]
+        public void UnpluggedSerialLineEndsWritesWithError()
+        {
+            Drive unplugged = new Drive(Path.Combine(App.Out, "XmlFile/RS/RS400.xml"), "ttyBriveTorUnplugged");
+            App.Disconnect();
+            try
+            {
+                App.Ui(() =>
+                {
+                    App.Main.Conntool.PerformClick();
+                    CommunicationSetting c = CommunicationSetting.CommunicationHandle;
+                    c.tabControl1.SelectedTab = c.tabPage1;
+                    c.portComboBox.Text = unplugged.Pty;
+                    c.OpenPortbt.PerformClick();
+                });
+                unplugged.Kill();
+                App.Ui(() => App.Main.SaveParabt.PerformClick());
+                Assert.EndsWith("通讯超时\r\n", App.Log);
+                Assert.Equal((int)ModbusRW.MB_STATUS.MB_FREE, ModbusRW.mb_status);
+                App.Ui(() => App.Main.DownLoadbt.PerformClick());
+                App.WaitFor(() => App.Main.ShowMsgtxb.Text.EndsWith("下载中断,保存失败!\r\n"));
+            }
+            finally
+            {
+                App.Disconnect();
+                File.Delete(unplugged.Pty);
+            }
+            Assert.Empty(App.Errors);
         }
     }
 }

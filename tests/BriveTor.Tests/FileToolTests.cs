@@ -78,6 +78,14 @@ namespace BriveTor.Tests
                 doc.Load(root);
                 Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(pdf)), doc.SelectSingleNode("//ProductPicAndManual/ProductManual").InnerText);
                 Assert.Contains("保存成功！", App.Messages);
+
+                //产品文件还没有手册节点：新建
+                File.WriteAllText(root, "<RtDriverConfiguration />");
+                App.Answer(f => { AdministratorEnter d = (AdministratorEnter)f; d.IDtxb.Text = "admin"; d.Pwdtxb.Text = "123"; d.Enterbt.PerformClick(); });
+                App.AnswerFile(pdf);
+                App.Ui(() => App.Main.AdministratorToolStripMenuItem.PerformClick());
+                doc.Load(root);
+                Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(pdf)), doc.SelectSingleNode("//ProductPicAndManual/ProductManual").InnerText);
             }
             finally
             {

@@ -36,6 +36,19 @@ namespace BriveTor.Tests
         }
 
         [Fact]
+        public void ProductFileLoadedFromMenuSkipsComments()
+        {
+            string path = Path.Combine(App.Out, "XmlFile/comment-test.xml");
+            File.WriteAllText(path, File.ReadAllText(Path.Combine(App.Out, "XmlFile/RS/RS400.xml")).Replace("<RegisterSummary>", "<RegisterSummary><!-- 参数 -->"));
+            App.AnswerFile(path);
+            App.Ui(() => App.Main.AddfileToolStripMenuItem.PerformClick());
+            File.Delete(path);
+            Assert.Equal(13, App.Ui(() => App.Main.dataGridView1.Rows.Count));
+            Assert.Equal("控制模式", App.Ui(() => App.Main.dataGridView1.Rows[0].Cells[1].Value));
+            Assert.Empty(App.Errors);
+        }
+
+        [Fact]
         public void TreeClickOnT60HostsTSeriesPanel()
         {
             App.LoadProduct("T", "T60");

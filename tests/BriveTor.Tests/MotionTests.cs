@@ -62,10 +62,17 @@ namespace BriveTor.Tests
             Assert.Equal(456, App.Drive[21]);
             Enter(motion.textBox3, "80000");
             Assert.Equal(new ushort[] { 80000 & 0xffff, 80000 >> 16 }, App.Drive.Read(22, 2));
-            //不是纯数字：改回 0，-5 不写入
             Enter(motion.textBox2, "-5");
+            Assert.Equal(0x10000 - 5, App.Drive[21]);
+            //不是数字：改回 0
+            Enter(motion.textBox2, "-");
             Assert.Equal("0", App.Ui(() => motion.textBox2.Text));
-            Assert.NotEqual(0x10000 - 5, App.Drive[21]);
+            //清空后离开：不写入
+            int kept = App.Drive[21];
+            App.Raise(motion.textBox2, "OnGotFocus", EventArgs.Empty);
+            App.Ui(() => motion.textBox2.Text = "");
+            App.Raise(motion.textBox2, "OnLostFocus", EventArgs.Empty);
+            Assert.Equal(kept, App.Drive[21]);
             Assert.Empty(App.Errors);
         }
 

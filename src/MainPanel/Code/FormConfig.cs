@@ -62,10 +62,10 @@ namespace MainPanel.Code
         {
             float wScale;
             float hScale;
-            // ctrlno is still 0 only when the list is empty, so the layout is recorded once, from
-            // the size the container has on its first call. Every later call scales against that
-            // recorded size.
-            if (ctrlno == 0)
+            // The layout is recorded only while the list is empty, so once, from the size the
+            // container has on its first call. Every later call scales against that recorded
+            // size.
+            if (oldctrl.Count == 0)
             {
 
                 CtrlRect controlrec;
@@ -265,7 +265,7 @@ namespace MainPanel.Code
         //判断是否为数字
         public bool isNumberic(string value)
         {
-            Regex regx = new Regex(@"^\d+$");
+            Regex regx = new Regex(@"^-?\d+$");
             if (regx.IsMatch(value))
                 return true;
             else
@@ -295,9 +295,9 @@ namespace MainPanel.Code
 
             if(e.KeyCode == Keys.Enter)
             {
-                // The text is converted before the connection check and before the numeric check,
-                // so text that is not a number throws here before isNumberic ever runs.
-                tbxfocus[1] = Convert.ToInt32(cmbx_s.Text);
+                // Text that is not a number counts as 0 here; the numeric check below then resets
+                // it to "0".
+                int.TryParse(cmbx_s.Text, out tbxfocus[1]);
                 if ((ModbusRW.sp.IsOpen ) || (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected))
                 {
                     if (!(cmbx_s.ReadOnly))     
@@ -402,19 +402,20 @@ namespace MainPanel.Code
         }
 
         /// <summary>
-        /// Stores the value at focus as the baseline for the change check. The text must already be
-        /// an integer, or Convert.ToInt32 throws.
+        /// Stores the value at focus as the baseline for the change check. Text that is not an
+        /// integer counts as 0.
         /// </summary>
         public void textbox_GotFocus(object sender, EventArgs e)
         {
             var textb = (TextBox)sender;
                 Array.Clear(tbxfocus, 0, tbxfocus.Length);
-                tbxfocus[0] = Convert.ToInt32(textb.Text);
+                int.TryParse(textb.Text, out tbxfocus[0]);
         }
 
        /// <summary>
-       /// Works the same as the Enter branch of txb_KeyUp, but with no numeric check, and only the
-       /// "UInt32" and "int32" tags get the two-register write here.
+       /// Works the same as the Enter branch of txb_KeyUp, except that text that is not a number is
+       /// left as it is with nothing written, and only the "UInt32" and "int32" tags get the
+       /// two-register write here.
        /// </summary>
        public void txt_LostFocus(object sender,EventArgs e)
        {
@@ -430,7 +431,8 @@ namespace MainPanel.Code
             indexes = Convert.ToInt32(cmbx_s.Name.Split('_')[1]);
 
             
-                tbxfocus[1] = Convert.ToInt32(cmbx_s.Text);
+                if (!int.TryParse(cmbx_s.Text, out tbxfocus[1]))
+                    return;
                
                 if ((ModbusRW.sp.IsOpen) || (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected))
                 {

@@ -352,6 +352,7 @@ namespace MainPanel.Code
                             PrintModbusTxRxMsg(tx_buf, tx_buf.Length, "Tx:");
 
                             sockClient.SendTimeout = timeout;
+                            sockClient.ReceiveTimeout = timeout;
 
                            
                             // Fixed pause before Receive so the whole response is likely to be
@@ -465,6 +466,7 @@ namespace MainPanel.Code
                             PrintModbusTxRxMsg(tx_buf, tx_buf.Length, "Tx:");
 
                             sockClient.SendTimeout = timeout;
+                            sockClient.ReceiveTimeout = timeout;
 
                             FormConfig.Delay(timeout);
 
@@ -575,6 +577,7 @@ namespace MainPanel.Code
                             PrintModbusTxRxMsg(tx_buf, tx_buf.Length, "Tx:");
 
                             sockClient.SendTimeout = 200;
+                            sockClient.ReceiveTimeout = 200;
 
                             //等待响应信号
                             rxMsgLen = 12;
@@ -776,7 +779,7 @@ namespace MainPanel.Code
                 }
                 else if(sockClient!=null && sockClient.Connected)
                 {
-                    ReadFiles(RegisterAddr, readCount, desk);
+                    return ReadFiles(RegisterAddr, readCount, desk);
                 }
             }
             catch (System.Exception)
@@ -889,10 +892,10 @@ namespace MainPanel.Code
                     }
                     else if(sockClient!=null && sockClient.Connected)
                     {
-                        WriteFiles(RegisterAddr, (Int16)value);
+                        return WriteFiles(RegisterAddr, (Int16)value);
                     }
                 }
-                catch (System.TimeoutException ex)
+                catch (System.Exception ex)
                 {
                     MbError(ERROR_TIMEOUT);
                     mb_status = (int)MB_STATUS.MB_FREE;
@@ -1042,7 +1045,7 @@ namespace MainPanel.Code
                     return WriteMultipleFiles(RegisterAddr, writeCount, Array.ConvertAll(data, v => (Int16)v));
                 }
             }
-            catch (System.TimeoutException ex)
+            catch (System.Exception ex)
             {
                 MbError(ERROR_TIMEOUT);
                 mb_status = (int)MB_STATUS.MB_FREE;
@@ -1121,6 +1124,7 @@ namespace MainPanel.Code
                     catch (Exception mex)
                     {
                         MbError(ERROR_SENDFAIL);
+                        mb_status = (int)MB_STATUS.MB_FREE;
                         return UNKOWNERROR;
                     }
 
@@ -1175,11 +1179,11 @@ namespace MainPanel.Code
                 }
                 else if(sockClient!=null && sockClient.Connected)
                 {
-                    WriteMultipleFiles(RegisterAddr, writeCount, data);
+                    return WriteMultipleFiles(RegisterAddr, writeCount, data);
                 }
             }
                 
-            catch (System.TimeoutException ex)
+            catch (System.Exception ex)
             {
                 MbError(ERROR_TIMEOUT);
                 mb_status = (int)MB_STATUS.MB_FREE;
@@ -1201,8 +1205,8 @@ namespace MainPanel.Code
             }
             else
             {
-                WriteRegister(RegisterAddr, data[0]);
-                WriteRegister(RegisterAddr + 1, data[1]);
+                for (int i = 0; i < writeCount; i++)
+                    WriteRegister(RegisterAddr + i, data[i]);
             }
         }
         /// <summary>
@@ -1952,8 +1956,7 @@ namespace MainPanel.Code
                     }
                      return;
                 }
-            StreamReader objstreamrdr = new StreamReader(strPath, System.Text.Encoding.Default);
-
+            using (StreamReader objstreamrdr = new StreamReader(strPath, System.Text.Encoding.Default))
             while ((fileinfoText = objstreamrdr.ReadLine()) != null)
                 
             {
@@ -1992,7 +1995,6 @@ namespace MainPanel.Code
             }
 
 
-            objstreamrdr.Close();
             DowmloadWriteAllReg();
             }
             

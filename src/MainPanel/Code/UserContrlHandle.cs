@@ -308,7 +308,7 @@ namespace MainPanel.Code
             xmlDoc = new XmlDocument();
             // Load sits outside the try, so malformed XML or a missing file goes to the caller
             // rather than to ExceptionHandling.
-            xmlDoc.Load(path);
+            using (XmlReader reader = XmlReader.Create(path, xmlReaderSetting)) xmlDoc.Load(reader);
             try
             {
                 // SpecialFunRegister must succeed before the table is built. A missing
@@ -382,7 +382,7 @@ namespace MainPanel.Code
                                 cmbcell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
                                 cmbcell.FlatStyle = FlatStyle.Flat;
                                 cmbcell.MaxDropDownItems = 20;
-                                if (nodelist != null)
+                                if (nodelist.Count > 0)
                                 {
                                     for (int j = 0; j < nodelist.Count; j++)
                                     {
@@ -409,11 +409,9 @@ namespace MainPanel.Code
                                     switch (SpecialFunConfig.Language)
                                     {
                                         case 0:
-                                            // Every Language case picks the first option. If a
-                                            // Combox register has no child options, Items[0]
-                                            // throws ArgumentOutOfRangeException, and the
-                                            // NullReferenceException catch here does not handle
-                                            // it.
+                                            // Every Language case picks the first option; a
+                                            // Combox register with no child options gets the
+                                            // warning below instead.
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
                                         case 1:
@@ -460,10 +458,9 @@ namespace MainPanel.Code
                         SetParameter.SetParameterHandle.dataGridView1.Rows[idex1].ReadOnly = true;
                         int Count = SetParameter.SetParameterHandle.dataGridView1.Rows.Count - 1;
                         // The grid now ends with the blank row added just above, so Count - 1
-                        // indexes the last register row read from the XML. Its address must fit
-                        // Convert.ToInt16, so values above 32767 throw. AllRegister is that
+                        // indexes the last register row read from the XML. AllRegister is that
                         // address divided by 100 and rounded up: 250 gives 3, and 300 gives 3.
-                        int tmp = Convert.ToInt16(SetParameter.SetParameterHandle.dataGridView1.Rows[Count - 1].Cells[0].Value);
+                        int tmp = Convert.ToInt32(SetParameter.SetParameterHandle.dataGridView1.Rows[Count - 1].Cells[0].Value);
                         if (tmp % 100 == 0)
                         {
                             ModbusRW.AllRegister = tmp / 100;
@@ -496,14 +493,13 @@ namespace MainPanel.Code
                 string openPath = openFileDialog1.FileName;
                 SetParameter.currentPath = openPath; //更新当前地址
                 xmlDoc = new XmlDocument();
-                xmlDoc.Load(openPath);
+                using (XmlReader reader = XmlReader.Create(openPath, xmlReaderSetting)) xmlDoc.Load(reader);
                 try
                 {
-                    SpecialFunRegister(xmlDoc);
-                    // Language is read after SpecialFunRegister has already set the title, main
-                    // labels and product form. Those keep the previous language, while the grid
-                    // rows below use the newly loaded one.
+                    // Language is read first, so the title, main labels and product form set by
+                    // SpecialFunRegister use the same language as the grid rows below.
                     SpecialFunConfig.Language = int.Parse(xmlDoc.SelectSingleNode("//Product").Attributes["language"].InnerText);
+                    SpecialFunRegister(xmlDoc);
                     XmlNode rt = xmlDoc.SelectSingleNode("//RegisterSummary");//Modbus寄存器节点
                     if (rt != null)
                     {
@@ -553,7 +549,7 @@ namespace MainPanel.Code
                                 cmbcell.FlatStyle = FlatStyle.Flat;
                                 cmbcell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
                                 cmbcell.MaxDropDownItems = 20; //Combox下拉项数量
-                                if (nodelist != null)
+                                if (nodelist.Count > 0)
                                 {
                                     for (int j = 0; j < nodelist.Count; j++)
                                     {
@@ -618,7 +614,7 @@ namespace MainPanel.Code
                         }
                         SetParameter.SetParameterHandle.dataGridView1.Columns[8].Visible = false;
                         int Count = SetParameter.SetParameterHandle.dataGridView1.Rows.Count;//已添加的行数  
-                        int tmp = Convert.ToInt16(SetParameter.SetParameterHandle.dataGridView1.Rows[Count - 1].Cells[0].Value);
+                        int tmp = Convert.ToInt32(SetParameter.SetParameterHandle.dataGridView1.Rows[Count - 1].Cells[0].Value);
                         if (tmp % 100 == 0)//添加加载寄存器++++++
                         {
                             ModbusRW.AllRegister = tmp / 100;
@@ -1433,8 +1429,8 @@ namespace MainPanel.Code
                     foreach (XmlNode itemNode in nodeList)
                     {
                         // Comment nodes are skipped because their Attributes is null. The other
-                        // item loops here lack this check, so a comment inside their section ends
-                        // the loop through the catch.
+                        // item loops here lack this check; they rely on the product file being
+                        // loaded with comments ignored.
                         if (itemNode.NodeType != XmlNodeType.Comment)
                         {
                             int idex = int.Parse(itemNode.Attributes["textboxID"].Value);
@@ -2156,10 +2152,12 @@ namespace MainPanel.Code
                             }
                         }
                     }
-                    // Both forms' handlers are subscribed whichever form is being built. Each call
-                    // adds one more subscription, so TSeriesInit and MotionCtrlInit together
-                    // attach each handler twice. Both static form handles must exist at this
-                    // point; if either is null, the catch below ends the method.
+                    // Both forms' handlers are subscribed whichever form is being built, each
+                    // removed first so that repeated calls leave one subscription. Both static
+                    // form handles must exist at this point; if either is null, the catch below
+                    // ends the method.
+                    SportControl.sportControlHandle.tabControl1.SelectedIndexChanged -= SportControl.sportControlHandle.tabControl1_SelectedIndexChanged;
+                    TSeries.TSeriesForm.tabControl1.SelectedIndexChanged -= TSeries.TSeriesForm.tabControl1_SelectedIndexChanged;
                     SportControl.sportControlHandle.tabControl1.SelectedIndexChanged += new EventHandler(SportControl.sportControlHandle.tabControl1_SelectedIndexChanged);
                     TSeries.TSeriesForm.tabControl1.SelectedIndexChanged += new EventHandler(TSeries.TSeriesForm.tabControl1_SelectedIndexChanged);
                 }
@@ -2591,12 +2589,13 @@ namespace MainPanel.Code
                     // box, not into currentPath. That file must already exist.
                     string path = Application.StartupPath + "\\XmlFile\\" + SetParameter.SetParameterHandle.DriverNametxb.Text + ".xml";
                     xmlDoc.Load(path);
-                    XmlElement xe_Root = xmlDoc.CreateElement("RtDriverConfiguration");
+                    XmlElement xe_Root = xmlDoc.DocumentElement;
                     XmlNode rt = xmlDoc.SelectSingleNode("//ProductPicAndManual");
                     if (rt == null)//节点不存在，就是需要创建的节点
                     {
                         XmlElement xe_Node = xmlDoc.CreateElement("ProductManual");
                         xe_Node.InnerText = basestr;
+                        rt = xmlDoc.CreateElement("ProductPicAndManual");
                         xe_Root.AppendChild(rt);
                         rt.AppendChild(xe_Node);
                     }
@@ -2667,10 +2666,10 @@ namespace MainPanel.Code
                 {
                     byte[] bt = Convert.FromBase64String(rt.InnerText);
                     FileStream fs = null;
-                    // An existing file is opened and written from its start.
+                    // An existing file is emptied and written from its start.
                     if (File.Exists(filepath))
                     {
-                        fs = new FileStream(filepath, FileMode.Open);
+                        fs = new FileStream(filepath, FileMode.Truncate);
                     }
                     else
                     {
