@@ -101,9 +101,10 @@ namespace BriveTor.Tests
             });
         }
 
-        public static void ConnectTcp()
+        //连接驱动器替身，或 port 给出的另一个从站
+        public static void ConnectTcp(int port = 0)
         {
-            if (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected)
+            if (port == 0 && ModbusRW.sockClient != null && ModbusRW.sockClient.Connected)
                 return;
             Disconnect();
             Ui(() =>
@@ -112,15 +113,15 @@ namespace BriveTor.Tests
                 CommunicationSetting c = CommunicationSetting.CommunicationHandle;
                 c.tabControl1.SelectedTab = c.tabPage2;
                 c.IpAddrtxb.Text = "127.0.0.1";
-                c.Porttxb.Text = Drive.Port.ToString();
+                c.Porttxb.Text = (port == 0 ? Drive.Port : port).ToString();
                 c.IPConbt.PerformClick();
             });
             Assert.True(Ui(() => ModbusRW.sockClient.Connected));
         }
 
-        public static void ConnectRtu()
+        public static void ConnectRtu(string pty = null)
         {
-            if (ModbusRW.sp.IsOpen)
+            if (pty == null && ModbusRW.sp.IsOpen)
                 return;
             Disconnect();
             Ui(() =>
@@ -128,7 +129,7 @@ namespace BriveTor.Tests
                 Main.Conntool.PerformClick();
                 CommunicationSetting c = CommunicationSetting.CommunicationHandle;
                 c.tabControl1.SelectedTab = c.tabPage1;
-                c.portComboBox.Text = Drive.Pty;
+                c.portComboBox.Text = pty ?? Drive.Pty;
                 c.baudRateComboBox.Text = "115200";
                 c.OpenPortbt.PerformClick();
             });

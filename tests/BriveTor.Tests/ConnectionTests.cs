@@ -195,15 +195,7 @@ namespace BriveTor.Tests
         {
             TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
             silent.Start();
-            App.Disconnect();
-            App.Ui(() =>
-            {
-                App.Main.Conntool.PerformClick();
-                CommunicationSetting.CommunicationHandle.tabControl1.SelectedTab = CommunicationSetting.CommunicationHandle.tabPage2;
-                CommunicationSetting.CommunicationHandle.IpAddrtxb.Text = "127.0.0.1";
-                CommunicationSetting.CommunicationHandle.Porttxb.Text = ((IPEndPoint)silent.LocalEndpoint).Port.ToString();
-                CommunicationSetting.CommunicationHandle.IPConbt.PerformClick();
-            });
+            App.ConnectTcp(((IPEndPoint)silent.LocalEndpoint).Port);
             using (Socket accepted = silent.AcceptSocket())
             {
                 App.Ui(() => App.Main.Uploadbt.PerformClick());
@@ -218,17 +210,9 @@ namespace BriveTor.Tests
         public void UnpluggedSerialLineEndsWritesWithError()
         {
             Drive unplugged = new Drive(Path.Combine(App.Out, "XmlFile/RS/RS400.xml"), "ttyBriveTorUnplugged");
-            App.Disconnect();
             try
             {
-                App.Ui(() =>
-                {
-                    App.Main.Conntool.PerformClick();
-                    CommunicationSetting c = CommunicationSetting.CommunicationHandle;
-                    c.tabControl1.SelectedTab = c.tabPage1;
-                    c.portComboBox.Text = unplugged.Pty;
-                    c.OpenPortbt.PerformClick();
-                });
+                App.ConnectRtu(unplugged.Pty);
                 unplugged.Kill();
                 App.Ui(() => App.Main.SaveParabt.PerformClick());
                 Assert.EndsWith("通讯超时\r\n", App.Log);
