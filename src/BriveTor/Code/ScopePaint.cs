@@ -456,7 +456,7 @@ namespace BriveTor.Code
 
                     // Combo box items are read as "number-name": the number is the source code
                     // written to the drive, the name becomes the axis title and legend. Text
-                    // without a dash throws and ends in MbError(8).
+                    // without a dash throws and ends in MbError(EXCEPTION_RESOURCE_ALLOCATION).
                     string s1 = ScopeHandle.scopeform.comboBox1.Text;
                     string[] strArry1 = s1.Split('-');
                     para = int.Parse(strArry1[0]);
@@ -679,7 +679,7 @@ namespace BriveTor.Code
                     ScopeHandle.scopeform.Cursor = Cursors.Default;
                 }
             }
-            catch (Exception) { modbusRWcs.MbError(8); }
+            catch (Exception) { modbusRWcs.MbError(EXCEPTION_RESOURCE_ALLOCATION); }
         }
 
 

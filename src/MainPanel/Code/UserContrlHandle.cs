@@ -313,7 +313,7 @@ namespace MainPanel.Code
             {
                 // SpecialFunRegister must succeed before the table is built. A missing
                 // IOConfiguration, SpecialFunRegister or Product node throws
-                // NullReferenceException, which the catch reports as error 7.
+                // NullReferenceException, which the catch reports as EXCEPTION_XMLFORMAT.
                 SpecialFunRegister(xmlDoc);//调用函数寄存器
                 XmlNode rt = xmlDoc.SelectSingleNode("//RegisterSummary");//Modbus寄存器节点
                 if (rt != null)
@@ -476,7 +476,7 @@ namespace MainPanel.Code
             }
             catch (NullReferenceException)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(7);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_XMLFORMAT);
             }
         }
 
@@ -630,7 +630,7 @@ namespace MainPanel.Code
                 }
                 catch (Exception)
                 {
-                    ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(7);
+                    ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_XMLFORMAT);
                 }
             }
         }
@@ -760,7 +760,7 @@ namespace MainPanel.Code
             }
             catch (Exception)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(7);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_XMLFORMAT);
             }
         }
 
@@ -901,7 +901,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1031,7 +1031,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1180,7 +1180,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1266,7 +1266,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(7);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_XMLFORMAT);
             }
         }
 
@@ -1403,7 +1403,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1505,7 +1505,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1566,7 +1566,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1654,7 +1654,7 @@ namespace MainPanel.Code
             }
             catch (Exception)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
 
@@ -1901,7 +1901,7 @@ namespace MainPanel.Code
             }
             catch (Exception)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         //numericupDown初始化
@@ -1954,7 +1954,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         /// <summary>
@@ -2063,7 +2063,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         public void grpbxInit()
@@ -2164,7 +2164,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         public void tabctrlInit()
@@ -2272,7 +2272,7 @@ namespace MainPanel.Code
             }
             catch (Exception )
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         public void ToolstripInit()
@@ -2352,7 +2352,7 @@ namespace MainPanel.Code
             }
             catch (Exception)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(8);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_RESOURCE_ALLOCATION);
             }
         }
         /// /////////////////////////监控界面初始化///////////////////////////////////////////
@@ -2533,7 +2533,7 @@ namespace MainPanel.Code
             }
             catch (Exception)
             {
-                ModbusRW modbusRW = new ModbusRW(); modbusRW.ExceptionHandling(7);
+                ModbusRW.modbusRWcs.ExceptionHandling(ModbusRW.EXCEPTION_XMLFORMAT);
             }
         }
 
