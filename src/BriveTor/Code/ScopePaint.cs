@@ -55,11 +55,11 @@ namespace BriveTor.Code
             // Language 0-4 select the Y title; any other value leaves it empty.
             switch (SpecialFunConfig.Language)
             {
-                case 0: YName = "电流(mA)"; break;
-                case 1: YName = "電流(mA)"; break;
-                case 2: YName = "Current (mA)"; break;
-                case 3: YName = "전류(mA)"; break;
-                case 4: YName = "Current (mA)"; break;
+                case MultyLanguage.Language_CHN: YName = "电流(mA)"; break;
+                case MultyLanguage.Language_TW: YName = "電流(mA)"; break;
+                case MultyLanguage.Language_EN: YName = "Current (mA)"; break;
+                case MultyLanguage.Language_KOREAN: YName = "전류(mA)"; break;
+                case MultyLanguage.Language_RU: YName = "Current (mA)"; break;
             }
 
             // Ten major X divisions with five minor steps each. Example: a value of 500 gives
@@ -226,15 +226,15 @@ namespace BriveTor.Code
                                 ScopeHandle.scopeform.Cursor = Cursors.Default;
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         SetParameterHandle.ShowMsgtxb.AppendText("采样超时" + "\r\n");
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         SetParameterHandle.ShowMsgtxb.AppendText("采样超时" + "\r\n");
                                         break;
-                                    case 2:
-                                    case 3:
-                                    case 4:
+                                    case MultyLanguage.Language_EN:
+                                    case MultyLanguage.Language_KOREAN:
+                                    case MultyLanguage.Language_RU:
                                         SetParameterHandle.ShowMsgtxb.AppendText("Sampling timeout" + "\r\n");
                                         break;
                                 }
@@ -534,15 +534,15 @@ namespace BriveTor.Code
                                     ScopeHandle.scopeform.Cursor = Cursors.Default;
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             SetParameterHandle.ShowMsgtxb.AppendText("采样超时" + "\r\n");
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             SetParameterHandle.ShowMsgtxb.AppendText("采样超时" + "\r\n");
                                             break;
-                                        case 2:
-                                        case 3:
-                                        case 4:
+                                        case MultyLanguage.Language_EN:
+                                        case MultyLanguage.Language_KOREAN:
+                                        case MultyLanguage.Language_RU:
                                             SetParameterHandle.ShowMsgtxb.AppendText("Sampling timeout" + "\r\n");
                                             break;
                                     }

@@ -189,7 +189,7 @@ namespace MainPanel.Code
                     case UserContrlHandle.MultyLanguage.Language_KOREAN:
                         MsgStr = "이상 닫기\r\n";
                         break;
-                    case UserContrlHandle.MultyLanguage.Language_JAP:
+                    case UserContrlHandle.MultyLanguage.Language_RU:
                         MsgStr = "Close the abnormal\r\n";
                         break;
                     default:
@@ -281,7 +281,7 @@ namespace MainPanel.Code
                     case UserContrlHandle.MultyLanguage.Language_KOREAN:
                         MsgStr = "이상 닫기\r\n";
                         break;
-                    case UserContrlHandle.MultyLanguage.Language_JAP:
+                    case UserContrlHandle.MultyLanguage.Language_RU:
                         MsgStr = "Close the abnormal\r\n";
                         break;
                     default:
@@ -1256,7 +1256,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "보내기 실패\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = " Send failed\r\n";
                             break;
                         default:
@@ -1278,7 +1278,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "잘못된 장치 주소\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "Invalid device address\r\n";
                             break;
                         default:
@@ -1300,7 +1300,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "검사 오류\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "check error\r\n";
                             break;
                         default:
@@ -1322,7 +1322,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "데이터 손실\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "Data Loss\r\n";
                             break;
                         default:
@@ -1344,7 +1344,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "통신 시간이 초과되다\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "Communication timeout\r\n";
                             break;
                         default:
@@ -1366,7 +1366,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "통신 오류\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "Communication Error\r\n";
                             break;
                         default:
@@ -1390,7 +1390,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MsgStr = "알 수 없는 오류\r\n";
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MsgStr = "Unknown Error\r\n";
                             break;
                         default:
@@ -1638,7 +1638,7 @@ namespace MainPanel.Code
                     case UserContrlHandle.MultyLanguage.Language_KOREAN:
                         MsgStr = "인자 읽는 데 성공함\r\n";
                         break;
-                    case UserContrlHandle.MultyLanguage.Language_JAP:
+                    case UserContrlHandle.MultyLanguage.Language_RU:
                         MsgStr = "All parameters were read successfully\r\n";
                         break;
                     default:
@@ -1795,7 +1795,7 @@ namespace MainPanel.Code
                     case UserContrlHandle.MultyLanguage.Language_KOREAN:
                         MsgStr = "인자 읽는 데 성공함\r\n";
                         break;
-                    case UserContrlHandle.MultyLanguage.Language_JAP:
+                    case UserContrlHandle.MultyLanguage.Language_RU:
                         MsgStr = "All parameters were read successfully\r\n";
                         break;
                     default:
@@ -1882,7 +1882,7 @@ namespace MainPanel.Code
                             case UserContrlHandle.MultyLanguage.Language_KOREAN:
                                 SetParameter.SetParameterHandle.ShowMsgtxb.AppendText("Download complete,save successfully!\r\n");
                                 break;
-                            case UserContrlHandle.MultyLanguage.Language_JAP:
+                            case UserContrlHandle.MultyLanguage.Language_RU:
                                 SetParameter.SetParameterHandle.ShowMsgtxb.AppendText("Download complete,save successfully!\r\n");
                                 break;
                             default:
@@ -1907,7 +1907,7 @@ namespace MainPanel.Code
                             case UserContrlHandle.MultyLanguage.Language_KOREAN:
                                 SetParameter.SetParameterHandle.ShowMsgtxb.AppendText("Download interrupted, save failed!\r\n");
                                 break;
-                            case UserContrlHandle.MultyLanguage.Language_JAP:
+                            case UserContrlHandle.MultyLanguage.Language_RU:
                                 SetParameter.SetParameterHandle.ShowMsgtxb.AppendText("Download interrupted, save failed!\r\n");
                                 break;
                             default:
@@ -1948,7 +1948,7 @@ namespace MainPanel.Code
                             break;
                         case UserContrlHandle.MultyLanguage.Language_EN:
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MessageBox.Show("The parameter file is empty!", "TIPS");
                             break;
                         default:
@@ -1983,7 +1983,7 @@ namespace MainPanel.Code
                             break;
                         case UserContrlHandle.MultyLanguage.Language_EN:
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MessageBox.Show("Product model does not match!", "TIPS");
                             break;
                         default:
@@ -2016,7 +2016,7 @@ namespace MainPanel.Code
                     case UserContrlHandle.MultyLanguage.Language_KOREAN:
                         MessageBox.Show("파일을 찾을 수 없습니다.!", "제시하다");
                         break;
-                    case UserContrlHandle.MultyLanguage.Language_JAP:
+                    case UserContrlHandle.MultyLanguage.Language_RU:
                         MessageBox.Show("The file was not found!", "TIPS");
                         break;
                     default:
@@ -2557,7 +2557,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MessageBox.Show("XML 형식이 맞지 않다.!");
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MessageBox.Show("The XML format is not right!");
                             break;
                         default:
@@ -2579,7 +2579,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MessageBox.Show("자원 설정 오류", "오류 제시");
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MessageBox.Show("Misallocation of resource", "Tips");
                             break;
                         default:
@@ -2601,7 +2601,7 @@ namespace MainPanel.Code
                         case UserContrlHandle.MultyLanguage.Language_KOREAN:
                             MessageBox.Show("자원 설정 오류", "오류 제시");
                             break;
-                        case UserContrlHandle.MultyLanguage.Language_JAP:
+                        case UserContrlHandle.MultyLanguage.Language_RU:
                             MessageBox.Show("Unknown Error", "Tips");
                             break;
                         default:

@@ -47,7 +47,7 @@ namespace MainPanel.Code
             public const int Language_TW = 1;
             public const int Language_EN = 2;
             public const int Language_KOREAN = 3;
-            public const int Language_JAP = 4;
+            public const int Language_RU = 4;
         }
 
         public static DataGridView[] autoDtGrdGroup;
@@ -185,19 +185,19 @@ namespace MainPanel.Code
                 // title unchanged.
                 switch (SpecialFunConfig.Language)
                 {
-                    case 0:
+                    case MultyLanguage.Language_CHN:
                         SetParameter.SetParameterHandle.Text = rt.Attributes["FormNameCN"].InnerText + "[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
-                    case 1:
+                    case MultyLanguage.Language_TW:
                         SetParameter.SetParameterHandle.Text = rt.Attributes["FormNameTC"].InnerText + "[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
-                    case 2:
+                    case MultyLanguage.Language_EN:
                         SetParameter.SetParameterHandle.Text = rt.Attributes["FormNameEN"].InnerText + "[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
-                    case 3:
+                    case MultyLanguage.Language_KOREAN:
                         SetParameter.SetParameterHandle.Text = rt.Attributes["FormNameKr"].InnerText + "[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
-                    case 4:
+                    case MultyLanguage.Language_RU:
                         SetParameter.SetParameterHandle.Text = rt.Attributes["FormNameRU"].InnerText + "[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
                 }
@@ -255,16 +255,16 @@ namespace MainPanel.Code
             {
                 switch (SpecialFunConfig.Language)
                 {
-                    case 0:
+                    case MultyLanguage.Language_CHN:
                         SetParameter.SetParameterHandle.Text = "示例调试软件[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
-                    case 1:
+                    case MultyLanguage.Language_TW:
                         SetParameter.SetParameterHandle.Text = "示例調試軟件[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
                     // Languages 2 and 3 share the English title. Language 4 keeps the title set by
                     // SpecialFunRegister.
-                    case 2:
-                    case 3:
+                    case MultyLanguage.Language_EN:
+                    case MultyLanguage.Language_KOREAN:
                         SetParameter.SetParameterHandle.Text = "EXAMPLECONFIGURATOR[Ver" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + "]";
                         break;
                 }
@@ -348,19 +348,19 @@ namespace MainPanel.Code
                             }
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionRU"].InnerText;
                                     break;
                             }
@@ -388,19 +388,19 @@ namespace MainPanel.Code
                                     {
                                         switch (SpecialFunConfig.Language)
                                         {
-                                            case 0:
+                                            case MultyLanguage.Language_CHN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameCN"].InnerText);
                                                 break;
-                                            case 1:
+                                            case MultyLanguage.Language_TW:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameTC"].InnerText);
                                                 break;
-                                            case 2:
+                                            case MultyLanguage.Language_EN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameEN"].InnerText);
                                                 break;
-                                            case 3:
+                                            case MultyLanguage.Language_KOREAN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameEN"].InnerText);
                                                 break;
-                                            case 4:
+                                            case MultyLanguage.Language_RU:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameRU"].InnerText);
                                                 break;
                                         }
@@ -408,22 +408,22 @@ namespace MainPanel.Code
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2] = cmbcell;
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             // Every Language case picks the first option; a
                                             // Combox register with no child options gets the
                                             // warning below instead.
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 2:
+                                        case MultyLanguage.Language_EN:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 3:
+                                        case MultyLanguage.Language_KOREAN:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 4:
+                                        case MultyLanguage.Language_RU:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
                                     }
@@ -519,19 +519,19 @@ namespace MainPanel.Code
                             }
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["FunctionRU"].InnerText;
                                     break;
                             }
@@ -555,19 +555,19 @@ namespace MainPanel.Code
                                     {
                                         switch (SpecialFunConfig.Language)
                                         {
-                                            case 0:
+                                            case MultyLanguage.Language_CHN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameCN"].InnerText);
                                                 break;
-                                            case 1:
+                                            case MultyLanguage.Language_TW:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameTC"].InnerText);
                                                 break;
-                                            case 2:
+                                            case MultyLanguage.Language_EN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameEN"].InnerText);
                                                 break;
-                                            case 3:
+                                            case MultyLanguage.Language_KOREAN:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameEN"].InnerText);
                                                 break;
-                                            case 4:
+                                            case MultyLanguage.Language_RU:
                                                 cmbcell.Items.Add(nodelist.Item(j).Attributes["Parameter"].InnerText + "-" + nodelist.Item(j).Attributes["NameRU"].InnerText);
                                                 break;
                                         }
@@ -575,19 +575,19 @@ namespace MainPanel.Code
                                     SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2] = cmbcell;
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 2:
+                                        case MultyLanguage.Language_EN:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 3:
+                                        case MultyLanguage.Language_KOREAN:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
-                                        case 4:
+                                        case MultyLanguage.Language_RU:
                                             SetParameter.SetParameterHandle.dataGridView1.Rows[idex].Cells[2].Value = cmbcell.Items[0].ToString();
                                             break;
                                     }
@@ -669,14 +669,14 @@ namespace MainPanel.Code
             // Language 4 has no case, so the suffix stays empty.
             switch (UserContrlHandle.SpecialFunConfig.Language)
             {
-                case 0:
-                case 1:
+                case MultyLanguage.Language_CHN:
+                case MultyLanguage.Language_TW:
                     str_EffectiveText = " 有效";
                     break;
-                case 2:
+                case MultyLanguage.Language_EN:
                     str_EffectiveText = " is valid";
                     break;
-                case 3:
+                case MultyLanguage.Language_KOREAN:
                     str_EffectiveText = " 효과적";
                     break;
             }
@@ -706,19 +706,19 @@ namespace MainPanel.Code
                     if (itemNode.Name.Equals("TableHeader"))
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 dataGridView.Columns[i++].HeaderText = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 dataGridView.Columns[i++].HeaderText = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 dataGridView.Columns[i++].HeaderText = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 dataGridView.Columns[i++].HeaderText = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 dataGridView.Columns[i++].HeaderText = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -728,19 +728,19 @@ namespace MainPanel.Code
                         idex = dataGridView.Rows.Add();
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 dataGridView.Rows[idex].Cells[1].Value = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 dataGridView.Rows[idex].Cells[1].Value = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 dataGridView.Rows[idex].Cells[1].Value = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 dataGridView.Rows[idex].Cells[1].Value = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 dataGridView.Rows[idex].Cells[1].Value = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -854,19 +854,19 @@ namespace MainPanel.Code
                                 radioButtons[idex].Name = "radiobt_" + idex.ToString();
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         radioButtons[idex].Text = itemNode.Attributes["NameCN"].Value;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         radioButtons[idex].Text = itemNode.Attributes["NameTC"].Value;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         radioButtons[idex].Text = itemNode.Attributes["NameEN"].Value;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         radioButtons[idex].Text = itemNode.Attributes["NameKr"].Value;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         radioButtons[idex].Text = itemNode.Attributes["NameRU"].Value;
                                         break;
                                 }
@@ -925,19 +925,19 @@ namespace MainPanel.Code
                         Label lbl = labels[idex]; PictureBox pbx = pictureBoxes[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 lbl.Text = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 lbl.Text = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 lbl.Text = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 lbl.Text = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 lbl.Text = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -983,19 +983,19 @@ namespace MainPanel.Code
                             Label lab = autoLblGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1008,19 +1008,19 @@ namespace MainPanel.Code
                                 Button bt = autoBtGroup[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         bt.Text = itemNode.Attributes["NameCN"].InnerText;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         bt.Text = itemNode.Attributes["NameTC"].InnerText;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         bt.Text = itemNode.Attributes["NameEN"].InnerText;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         bt.Text = itemNode.Attributes["NameKr"].InnerText;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         bt.Text = itemNode.Attributes["NameRU"].InnerText;
                                         break;
                                 }
@@ -1058,19 +1058,19 @@ namespace MainPanel.Code
                             Label lab = autoLblGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1099,19 +1099,19 @@ namespace MainPanel.Code
                                 string[] tempstr = new string[5];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         tempstr[idex] = itemNode.Attributes["NameCN"].InnerText;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         tempstr[idex] = itemNode.Attributes["NameTC"].InnerText;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         tempstr[idex] = itemNode.Attributes["NameEN"].InnerText;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         tempstr[idex] = itemNode.Attributes["NameKr"].InnerText;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         tempstr[idex] = itemNode.Attributes["NameRU"].InnerText;
                                         break;
                                 }
@@ -1145,19 +1145,19 @@ namespace MainPanel.Code
                                 TabPage lbl = autoTabpageGroup[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         lbl.Text = itemNode.Attributes["NameCN"].InnerText;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         lbl.Text = itemNode.Attributes["NameTC"].InnerText;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         lbl.Text = itemNode.Attributes["NameEN"].InnerText;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         lbl.Text = itemNode.Attributes["NameKr"].InnerText;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         lbl.Text = itemNode.Attributes["NameRU"].InnerText;
                                         break;
                                 }
@@ -1207,19 +1207,19 @@ namespace MainPanel.Code
                             Label lab = autoLblGroup[i];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1231,19 +1231,19 @@ namespace MainPanel.Code
                             i = int.Parse(itemNode.Attributes["tableHeaderID"].Value);
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     SetParameter.SetParameterHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     SetParameter.SetParameterHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     SetParameter.SetParameterHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     SetParameter.SetParameterHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     SetParameter.SetParameterHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1294,19 +1294,19 @@ namespace MainPanel.Code
                             Label lab = autoLblGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1321,19 +1321,19 @@ namespace MainPanel.Code
                             Button bt = autoBtGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     bt.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     bt.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     bt.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     bt.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     bt.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1348,19 +1348,19 @@ namespace MainPanel.Code
                             CheckBox ckb = autoCkbGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     ckb.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     ckb.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     ckb.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     ckb.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     ckb.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1370,19 +1370,19 @@ namespace MainPanel.Code
                             int i = int.Parse(itemNode.Attributes["tableHeaderID"].Value);
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     CommunicationTraffic.trafficHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     CommunicationTraffic.trafficHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     CommunicationTraffic.trafficHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     CommunicationTraffic.trafficHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     CommunicationTraffic.trafficHandle.dataGridView1.Columns[i].HeaderText = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -1442,19 +1442,19 @@ namespace MainPanel.Code
                                 tx.Name = "tbx_" + idex.ToString(); tx.Text = ""; lab.Text = ""; tx.Tag = null;
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         lab.Text = itemNode.Attributes["NameCN"].Value;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         lab.Text = itemNode.Attributes["NameTC"].Value;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         lab.Text = itemNode.Attributes["NameEN"].Value;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         lab.Text = itemNode.Attributes["NameKr"].Value;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         lab.Text = itemNode.Attributes["NameRU"].Value;
                                         break;
                                 }
@@ -1534,19 +1534,19 @@ namespace MainPanel.Code
                             cbx.Name = "ckb_" + idex.ToString();
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     cbx.Text = itemNode.Attributes["NameCN"].Value;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     cbx.Text = itemNode.Attributes["NameTC"].Value;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     cbx.Text = itemNode.Attributes["NameEN"].Value;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     cbx.Text = itemNode.Attributes["NameKr"].Value;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     cbx.Text = itemNode.Attributes["NameRU"].Value;
                                     break;
                             }
@@ -1597,19 +1597,19 @@ namespace MainPanel.Code
                                 Button btn = buttons[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         tempstr[0] = itemNode.Attributes["NameCN"].Value;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         tempstr[0] = itemNode.Attributes["NameTC"].Value;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         tempstr[0] = itemNode.Attributes["NameEN"].Value;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         tempstr[0] = itemNode.Attributes["NameKr"].Value;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         tempstr[0] = itemNode.Attributes["NameRU"].Value;
                                         break;
                                 }
@@ -1679,19 +1679,19 @@ namespace MainPanel.Code
                         Label lab = autoLblGroup[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -1713,19 +1713,19 @@ namespace MainPanel.Code
                         Label lab = autoLblGroup[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 lab.Text = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 lab.Text = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 lab.Text = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 lab.Text = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 lab.Text = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -1827,19 +1827,19 @@ namespace MainPanel.Code
                                 {
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             labels[idex].Text = itemNode.Attributes["NameCN"].Value;
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             labels[idex].Text = itemNode.Attributes["NameTC"].Value;
                                             break;
-                                        case 2:
+                                        case MultyLanguage.Language_EN:
                                             labels[idex].Text = itemNode.Attributes["NameEN"].Value;
                                             break;
-                                        case 3:
+                                        case MultyLanguage.Language_KOREAN:
                                             labels[idex].Text = itemNode.Attributes["NameKr"].Value;
                                             break;
-                                        case 4:
+                                        case MultyLanguage.Language_RU:
                                             labels[idex].Text = itemNode.Attributes["NameRU"].Value;
                                             break;
                                     }
@@ -1847,19 +1847,19 @@ namespace MainPanel.Code
                                     {
                                         switch (SpecialFunConfig.Language)
                                         {
-                                            case 0:
+                                            case MultyLanguage.Language_CHN:
                                                 strtemp = nodelist.Item(i).Attributes["Parameter"].InnerText + "-" + nodelist.Item(i).Attributes["NameCN"].InnerText;
                                                 break;
-                                            case 1:
+                                            case MultyLanguage.Language_TW:
                                                 strtemp = nodelist.Item(i).Attributes["Parameter"].InnerText + "-" + nodelist.Item(i).Attributes["NameTC"].InnerText;
                                                 break;
-                                            case 2:
+                                            case MultyLanguage.Language_EN:
                                                 strtemp = nodelist.Item(i).Attributes["Parameter"].InnerText + "-" + nodelist.Item(i).Attributes["NameEN"].InnerText;
                                                 break;
-                                            case 3:
+                                            case MultyLanguage.Language_KOREAN:
                                                 strtemp = nodelist.Item(i).Attributes["Parameter"].InnerText + "-" + nodelist.Item(i).Attributes["NameKr"].InnerText;
                                                 break;
-                                            case 4:
+                                            case MultyLanguage.Language_RU:
                                                 strtemp = nodelist.Item(i).Attributes["Parameter"].InnerText + "-" + nodelist.Item(i).Attributes["NameRU"].InnerText;
                                                 break;
                                         }
@@ -1931,19 +1931,19 @@ namespace MainPanel.Code
                                 Label lab = autoLblGroup[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         lab.Text = itemNode.Attributes["NameCN"].Value;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         lab.Text = itemNode.Attributes["NameTC"].Value;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         lab.Text = itemNode.Attributes["NameEN"].Value;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         lab.Text = itemNode.Attributes["NameKr"].Value;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         lab.Text = itemNode.Attributes["NameRU"].Value;
                                         break;
                                 }
@@ -1976,19 +1976,19 @@ namespace MainPanel.Code
                         Label lab = autoLblGroup[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 lab.Text = itemNode.Attributes["NameCN"].Value;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 lab.Text = itemNode.Attributes["NameTC"].Value;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 lab.Text = itemNode.Attributes["NameEN"].Value;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 lab.Text = itemNode.Attributes["NameKr"].Value;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 lab.Text = itemNode.Attributes["NameRU"].Value;
                                 break;
                         }
@@ -2019,19 +2019,19 @@ namespace MainPanel.Code
                                 GroupBox grp = groupBoxes[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         grp.Text = itemNode.Attributes["NameCN"].InnerText;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         grp.Text = itemNode.Attributes["NameTC"].InnerText;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         grp.Text = itemNode.Attributes["NameEN"].InnerText;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         grp.Text = itemNode.Attributes["NameKr"].InnerText;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         grp.Text = itemNode.Attributes["NameRU"].InnerText;
                                         break;
                                 }
@@ -2080,19 +2080,19 @@ namespace MainPanel.Code
                         GroupBox grp = autoGrpbxGroup[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 grp.Text = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 grp.Text = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 grp.Text = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 grp.Text = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 grp.Text = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -2121,19 +2121,19 @@ namespace MainPanel.Code
                             TabPage tabPage = tabPages[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     tabPage.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     tabPage.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     tabPage.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     tabPage.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     tabPage.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -2181,19 +2181,19 @@ namespace MainPanel.Code
                         TabPage tabpage = autoTabpageGroup[idex];
                         switch (SpecialFunConfig.Language)
                         {
-                            case 0:
+                            case MultyLanguage.Language_CHN:
                                 tabpage.Text = itemNode.Attributes["NameCN"].InnerText;
                                 break;
-                            case 1:
+                            case MultyLanguage.Language_TW:
                                 tabpage.Text = itemNode.Attributes["NameTC"].InnerText;
                                 break;
-                            case 2:
+                            case MultyLanguage.Language_EN:
                                 tabpage.Text = itemNode.Attributes["NameEN"].InnerText;
                                 break;
-                            case 3:
+                            case MultyLanguage.Language_KOREAN:
                                 tabpage.Text = itemNode.Attributes["NameKr"].InnerText;
                                 break;
-                            case 4:
+                            case MultyLanguage.Language_RU:
                                 tabpage.Text = itemNode.Attributes["NameRU"].InnerText;
                                 break;
                         }
@@ -2240,19 +2240,19 @@ namespace MainPanel.Code
                                 ToolStripMenuItem tstripitem = stripMenuItems[idex];
                                 switch (SpecialFunConfig.Language)
                                 {
-                                    case 0:
+                                    case MultyLanguage.Language_CHN:
                                         tstripitem.Text = itemNode.Attributes["NameCN"].InnerText;
                                         break;
-                                    case 1:
+                                    case MultyLanguage.Language_TW:
                                         tstripitem.Text = itemNode.Attributes["NameTC"].InnerText;
                                         break;
-                                    case 2:
+                                    case MultyLanguage.Language_EN:
                                         tstripitem.Text = itemNode.Attributes["NameEN"].InnerText;
                                         break;
-                                    case 3:
+                                    case MultyLanguage.Language_KOREAN:
                                         tstripitem.Text = itemNode.Attributes["NameKr"].InnerText;
                                         break;
-                                    case 4:
+                                    case MultyLanguage.Language_RU:
                                         tstripitem.Text = itemNode.Attributes["NameRU"].InnerText;
                                         break;
                                 }
@@ -2321,19 +2321,19 @@ namespace MainPanel.Code
                             ToolStripMenuItem tstripitem = autotoolGroup[idex];
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     tstripitem.Text = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     tstripitem.Text = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     tstripitem.Text = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     tstripitem.Text = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     tstripitem.Text = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -2385,19 +2385,19 @@ namespace MainPanel.Code
                             idex = MonitorForm.MonitorHandle.dataGridView1.Rows.Add();
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     MonitorForm.MonitorHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     MonitorForm.MonitorHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     MonitorForm.MonitorHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     MonitorForm.MonitorHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     MonitorForm.MonitorHandle.dataGridView1.Rows[idex].Cells[1].Value = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -2418,9 +2418,9 @@ namespace MainPanel.Code
                                 {
                                     // Languages 2-4 use the English caption, and all others use
                                     // Chinese.
-                                    case 2:
-                                    case 3:
-                                    case 4:
+                                    case MultyLanguage.Language_EN:
+                                    case MultyLanguage.Language_KOREAN:
+                                    case MultyLanguage.Language_RU:
                                         OprPosName = "operation";
                                         btnName = "Chean";
                                         break;
@@ -2447,19 +2447,19 @@ namespace MainPanel.Code
                             idex1 = MonitorForm.MonitorHandle.dataGridView2.Rows.Add();
                             switch (SpecialFunConfig.Language)
                             {
-                                case 0:
+                                case MultyLanguage.Language_CHN:
                                     MonitorForm.MonitorHandle.dataGridView2.Rows[idex1].Cells[0].Value = itemNode.Attributes["NameCN"].InnerText;
                                     break;
-                                case 1:
+                                case MultyLanguage.Language_TW:
                                     MonitorForm.MonitorHandle.dataGridView2.Rows[idex1].Cells[0].Value = itemNode.Attributes["NameTC"].InnerText;
                                     break;
-                                case 2:
+                                case MultyLanguage.Language_EN:
                                     MonitorForm.MonitorHandle.dataGridView2.Rows[idex1].Cells[0].Value = itemNode.Attributes["NameEN"].InnerText;
                                     break;
-                                case 3:
+                                case MultyLanguage.Language_KOREAN:
                                     MonitorForm.MonitorHandle.dataGridView2.Rows[idex1].Cells[0].Value = itemNode.Attributes["NameKr"].InnerText;
                                     break;
-                                case 4:
+                                case MultyLanguage.Language_RU:
                                     MonitorForm.MonitorHandle.dataGridView2.Rows[idex1].Cells[0].Value = itemNode.Attributes["NameRU"].InnerText;
                                     break;
                             }
@@ -2487,19 +2487,19 @@ namespace MainPanel.Code
                                 {
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             MonitorForm.MonitorHandle.dataGridView1.Columns[j[0]++].HeaderText = itemNode.Attributes["NameCN"].InnerText;
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             MonitorForm.MonitorHandle.dataGridView1.Columns[j[0]++].HeaderText = itemNode.Attributes["NameTC"].InnerText;
                                             break;
-                                        case 2:
+                                        case MultyLanguage.Language_EN:
                                             MonitorForm.MonitorHandle.dataGridView1.Columns[j[0]++].HeaderText = itemNode.Attributes["NameEN"].InnerText;
                                             break;
-                                        case 3:
+                                        case MultyLanguage.Language_KOREAN:
                                             MonitorForm.MonitorHandle.dataGridView1.Columns[j[0]++].HeaderText = itemNode.Attributes["NameKr"].InnerText;
                                             break;
-                                        case 4:
+                                        case MultyLanguage.Language_RU:
                                             MonitorForm.MonitorHandle.dataGridView1.Columns[j[0]++].HeaderText = itemNode.Attributes["NameRU"].InnerText;
                                             break;
                                     }
@@ -2509,19 +2509,19 @@ namespace MainPanel.Code
                                 {
                                     switch (SpecialFunConfig.Language)
                                     {
-                                        case 0:
+                                        case MultyLanguage.Language_CHN:
                                             MonitorForm.MonitorHandle.dataGridView2.Columns[j[1]++].HeaderText = itemNode.Attributes["NameCN"].InnerText;
                                             break;
-                                        case 1:
+                                        case MultyLanguage.Language_TW:
                                             MonitorForm.MonitorHandle.dataGridView2.Columns[j[1]++].HeaderText = itemNode.Attributes["NameTC"].InnerText;
                                             break;
-                                        case 2:
+                                        case MultyLanguage.Language_EN:
                                             MonitorForm.MonitorHandle.dataGridView2.Columns[j[1]++].HeaderText = itemNode.Attributes["NameEN"].InnerText;
                                             break;
-                                        case 3:
+                                        case MultyLanguage.Language_KOREAN:
                                             MonitorForm.MonitorHandle.dataGridView2.Columns[j[1]++].HeaderText = itemNode.Attributes["NameKr"].InnerText;
                                             break;
-                                        case 4:
+                                        case MultyLanguage.Language_RU:
                                             MonitorForm.MonitorHandle.dataGridView2.Columns[j[1]++].HeaderText = itemNode.Attributes["NameRU"].InnerText;
                                             break;
                                     }
@@ -2639,18 +2639,18 @@ namespace MainPanel.Code
                 // named from the product name alone.
                 switch (UserContrlHandle.SpecialFunConfig.Language)
                 {
-                    case 0:
-                    case 3:
+                    case MultyLanguage.Language_CHN:
+                    case MultyLanguage.Language_KOREAN:
                         filepath += "//Manual-CN";
                         prepdfname = "示例科技";
                         pdfname = "用户手册";
                         break;
-                    case 1:
+                    case MultyLanguage.Language_TW:
                         filepath += "//Manual-TC";
                         prepdfname = "示例科技";
                         pdfname = "用戶手冊";
                         break;
-                    case 2:
+                    case MultyLanguage.Language_EN:
                         filepath += "//Manual-EN";
                         prepdfname = "EXAMPLETECH";
                         pdfname = "User Manual";
