@@ -46,7 +46,7 @@ namespace MainPanel.Code
 
         private static int BdRate;
 
-        private static char PrityBit;
+        private static char ParityBit;
 
         public static int rc;
 
@@ -96,7 +96,7 @@ namespace MainPanel.Code
             BdRate = Convert.ToInt32(CommunicationSetting.CommunicationHandle.baudRateComboBox.Text);
             int StopBit = Convert.ToInt16(CommunicationSetting.CommunicationHandle.stopBitComboBox.Text);
             int DataBit = Convert.ToInt16(CommunicationSetting.CommunicationHandle.dataBittxb.Text);
-            string PrityBit1 = Convert.ToString(CommunicationSetting.CommunicationHandle.ParityCmb.Text);
+            string ParityText = CommunicationSetting.CommunicationHandle.ParityCmb.Text;
             rc = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
             mb_timeout_txb = Convert.ToInt16(CommunicationSetting.CommunicationHandle.comtimeouttxb.Text);
 
@@ -119,19 +119,19 @@ namespace MainPanel.Code
 
                 // The parity text must be exactly "None", "Odd" or "Even". Anything else keeps the
                 // previous parity.
-                switch (PrityBit1)
+                switch (ParityText)
                 {
                     case "None":
                         sp.Parity = Parity.None;
-                        PrityBit = 'N';
+                        ParityBit = 'N';
                         break;
                     case "Odd":
                         sp.Parity = Parity.Odd;
-                        PrityBit = 'O';
+                        ParityBit = 'O';
                         break;
                     case "Even":
                         sp.Parity = Parity.Even;
-                        PrityBit = 'E';
+                        ParityBit = 'E';
                         break;
                 }
                 try
@@ -225,8 +225,6 @@ namespace MainPanel.Code
         {
             IPAddress ip = IPAddress.Parse(CommunicationSetting.CommunicationHandle.IpAddrtxb.Text);
             int port = int.Parse(CommunicationSetting.CommunicationHandle.Porttxb.Text);
-            System.Net.NetworkInformation.IPGlobalProperties computer = System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties();
-            IPEndPoint[] tcpListeners = computer.GetActiveTcpListeners();
 
             sockClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
@@ -295,11 +293,11 @@ namespace MainPanel.Code
         #region 系列产品写寄存器
         ushort tcpCount=0;
         /// <summary>
-        /// Modbus TCP read of holding registers (function 3) into desk. Another caller holding
+        /// Modbus TCP read of holding registers (function 3) into dest. Another caller holding
         /// MB_BUSY is waited on for at most six delays; after that the flag is cleared and -3 is
         /// returned.
         /// </summary>
-        public int ReadFiles(int RegisterAddr, int readCount, UInt16[] desk) 
+        public int ReadRegisterTcp(int RegisterAddr, int readCount, UInt16[] dest) 
         {
             lock (this)
             {
@@ -307,10 +305,8 @@ namespace MainPanel.Code
                 byte[] rx_buf;
 
                 int rxMsgLen = 0;
-                int writeNum, timeout;
-                DateTime tn = DateTime.Now;
-                tn.ToLocalTime();
-                writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+                int deviceAddr, timeout;
+                deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
                 // The delay in ms comes from the timeout text box. It is used both as the bus-wait
                 // step and as the pause before reading the reply.
                 timeout = Convert.ToInt32(CommunicationSetting.CommunicationHandle.textBox1.Text);
@@ -326,7 +322,7 @@ namespace MainPanel.Code
                         tx_buf[3] = Convert.ToByte(0);
                         tx_buf[4] = Convert.ToByte(0);
                         tx_buf[5] = Convert.ToByte(6);
-                        tx_buf[6] = Convert.ToByte(writeNum);
+                        tx_buf[6] = Convert.ToByte(deviceAddr);
                         tx_buf[7] = Convert.ToByte(3);
                         tx_buf[8] = Convert.ToByte(RegisterAddr >> 8 & 0xff);
                         tx_buf[9] = Convert.ToByte(RegisterAddr & 0xff);
@@ -374,7 +370,7 @@ namespace MainPanel.Code
                             // first.
                             for (int i1 = 0; i1 < rx_buf[8]/2; i1++)
                             {
-                                desk[i1] = (ushort)((rx_buf[9 + i1 * 2]<<8) | rx_buf[10+i1*2]);
+                                dest[i1] = (ushort)((rx_buf[9 + i1 * 2]<<8) | rx_buf[10+i1*2]);
                             }
 
                             //接收数据处理
@@ -413,7 +409,7 @@ namespace MainPanel.Code
         /// Modbus TCP single-register write (function 6). A normal reply echoes the request, so all
         /// 12 bytes are compared, including the transaction id.
         /// </summary>
-        public int WriteFiles(int RegisterAddr, Int16 value)
+        public int WriteRegisterTcp(int RegisterAddr, Int16 value)
         {
             lock (this)
             {
@@ -422,10 +418,8 @@ namespace MainPanel.Code
                 byte[] rx_buf;
                
                 int rxMsgLen = 0;
-                int writeNum, timeout;
-                DateTime tn = DateTime.Now;
-                tn.ToLocalTime();
-                writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+                int deviceAddr, timeout;
+                deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
                 timeout = Convert.ToInt32(CommunicationSetting.CommunicationHandle.textBox1.Text);
                 try
                 {
@@ -438,7 +432,7 @@ namespace MainPanel.Code
                         tx_buf[3] = Convert.ToByte(0);
                         tx_buf[4] = Convert.ToByte(0);
                         tx_buf[5] = Convert.ToByte(6);
-                        tx_buf[6] = Convert.ToByte(writeNum);
+                        tx_buf[6] = Convert.ToByte(deviceAddr);
                         tx_buf[7] = Convert.ToByte(6);
                         tx_buf[8] = Convert.ToByte(RegisterAddr >> 8 & 0xff);
                         tx_buf[9] = Convert.ToByte(RegisterAddr & 0xff);
@@ -527,7 +521,7 @@ namespace MainPanel.Code
         /// Modbus TCP multi-register write (function 0x10). Unlike the other TCP calls, it neither
         /// waits on nor sets mb_status.
         /// </summary>
-        public int WriteMultipleFiles(int RegisterAddr, int writeCount, Int16[] data) 
+        public int WriteMultipleRegisterTcp(int RegisterAddr, int writeCount, Int16[] data) 
         {
             lock (this)
             {
@@ -539,11 +533,9 @@ namespace MainPanel.Code
                
                 int rxMsgLen = 0;
  
-                DateTime tn = DateTime.Now;
-                tn.ToLocalTime();
 
-                int writeNum;
-                writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+                int deviceAddr;
+                deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
                 try
                 {
                     if (sockClient != null && sockClient.Connected)
@@ -557,7 +549,7 @@ namespace MainPanel.Code
                         // 47.
                         tx_buf[4] = Convert.ToByte((writeCount * 2 + 7) >> 8 & 0xff);
                         tx_buf[5] = Convert.ToByte((writeCount * 2 + 7) & 0xff);
-                        tx_buf[6] = Convert.ToByte(writeNum);
+                        tx_buf[6] = Convert.ToByte(deviceAddr);
                         tx_buf[7] = Convert.ToByte(0x10);
                         tx_buf[8] = Convert.ToByte(RegisterAddr >> 8 & 0xff);
                         tx_buf[9] = Convert.ToByte(RegisterAddr & 0xff);
@@ -625,7 +617,7 @@ namespace MainPanel.Code
         private ushort CRC16(byte[] MsgBytes, ushort DataLen)
         {
             int i, j;
-            ushort wCrc = (ushort)0xFFFF;
+            ushort wCrc = 0xFFFF;
             ushort wPolynom = 0xA001;
             for (j = 0; j < DataLen; j++)
             {
@@ -651,10 +643,10 @@ namespace MainPanel.Code
         /// <summary>
         /// 读寄存器
         /// </summary>                 
-        /// <param name="desk">
+        /// <param name="dest">
         /// 读回寄存器值
         /// </param>
-        public int ReadRegister(int RegisterAddr, int  readCount, UInt16[] desk)
+        public int ReadRegister(int RegisterAddr, int  readCount, UInt16[] dest)
         {
             lock (this)
             {
@@ -665,20 +657,17 @@ namespace MainPanel.Code
                 {
                     byte[] tx_buf = new byte[400];
                     byte[] rx_buf = new byte[400];
-                    string[] rxString = new string[8]; //上位机接收到的数据
                     ushort CRCReg;
                     int rxMsgLen = 0;
-                    int writeNum, timeout;
-                    DateTime tn = DateTime.Now;
-                    tn.ToLocalTime();
+                    int deviceAddr, timeout;
 
-                    writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+                    deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
                     //读数目 <
                     if (readCount > 123)
                         return UNKOWNERROR;
 
                     //准备写入的数据
-                    tx_buf[0] = Convert.ToByte(writeNum);
+                    tx_buf[0] = Convert.ToByte(deviceAddr);
                     tx_buf[1] = Convert.ToByte(0x03);
                     tx_buf[2] = Convert.ToByte(RegisterAddr >> 8 & 0xff);
                     tx_buf[3] = Convert.ToByte(RegisterAddr & 0xff);
@@ -772,14 +761,14 @@ namespace MainPanel.Code
                     // words are copied. The length check above already pinned it to readCount * 2.
                     for (int i1 = 0; i1 < rx_buf[2] / 2; i1++)
                     {
-                        desk[i1] = (ushort)((rx_buf[3 + i1 * 2] << 8) | rx_buf[4 + i1 * 2]);
+                        dest[i1] = (ushort)((rx_buf[3 + i1 * 2] << 8) | rx_buf[4 + i1 * 2]);
                     }
 
                     PrintModbusTxRxMsg(rx_buf, rxMsgLen, "Rx:");
                 }
                 else if(sockClient!=null && sockClient.Connected)
                 {
-                    return ReadFiles(RegisterAddr, readCount, desk);
+                    return ReadRegisterTcp(RegisterAddr, readCount, dest);
                 }
             }
             catch (System.Exception)
@@ -813,18 +802,15 @@ namespace MainPanel.Code
                     {
                         byte[] tx_buf = new byte[400];
                         byte[] rx_buf = new byte[400];
-                        string[] rxString = new string[8]; //上位机接收到的数据
 
-                        DateTime tn = DateTime.Now;
-                        tn.ToLocalTime();
 
 
 
                         ushort CRCReg;
-                        int writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+                        int deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
 
                         //准备写入的数据
-                        tx_buf[0] = (byte)writeNum;
+                        tx_buf[0] = (byte)deviceAddr;
                         tx_buf[1] = 0x06;
                         tx_buf[2] = (byte)((RegisterAddr) >> 8 & 0xff);
                         tx_buf[3] = (byte)((RegisterAddr) & 0xff);
@@ -892,7 +878,7 @@ namespace MainPanel.Code
                     }
                     else if(sockClient!=null && sockClient.Connected)
                     {
-                        return WriteFiles(RegisterAddr, (Int16)value);
+                        return WriteRegisterTcp(RegisterAddr, (Int16)value);
                     }
                 }
                 catch (System.Exception ex)
@@ -920,13 +906,10 @@ namespace MainPanel.Code
             // Buffer of 9 + 2n bytes: 7 header bytes, 2n data bytes and 2 CRC bytes.
             byte[] tx_buf = new byte[9 + writeCount * 2];
             byte[] rx_buf = new byte[8];
-            string[] rxString = new string[8]; //上位机接收到的数据
 
             byte txmsglen=0;
             ushort CRCReg;
-            DateTime tn = DateTime.Now;
-            tn.ToLocalTime();
-            int writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+            int deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
             try
             {
                 if (sp.IsOpen)
@@ -937,8 +920,8 @@ namespace MainPanel.Code
                         return UNKOWNERROR;
 
 
-                    tx_buf[0] = (byte)writeNum;
-                    tx_buf[1] = (byte)0x10;
+                    tx_buf[0] = (byte)deviceAddr;
+                    tx_buf[1] = 0x10;
                     tx_buf[2] = (byte)((RegisterAddr >> 8) & 0xff);
                     tx_buf[3] = (byte)(RegisterAddr & 0xff);
                     tx_buf[4] = (byte)((writeCount >> 8) & 0xff);
@@ -953,7 +936,7 @@ namespace MainPanel.Code
                     }
 
                     txmsglen = (byte)(writeCount * 2 + 7);
-                    CRCReg = CRC16(tx_buf, (txmsglen));
+                    CRCReg = CRC16(tx_buf, txmsglen);
                     tx_buf[txmsglen] = (byte)(CRCReg & 0xff);
                     tx_buf[txmsglen + 1] = (byte)((CRCReg >> 8) & 0xff);
 
@@ -1013,7 +996,7 @@ namespace MainPanel.Code
                         {
                             // The reply CRC covers its first 6 bytes and is stored low byte first
                             // in bytes 6 and 7.
-                            CRCReg = CRC16(rx_buf, (6));
+                            CRCReg = CRC16(rx_buf, 6);
                             if (((byte)(CRCReg & 0xff) == rx_buf[6] && (byte)(CRCReg >> 8 & 0xff) == rx_buf[7]))
                             {
                                 PrintModbusTxRxMsg(rx_buf, 8, "Rx:");
@@ -1042,7 +1025,7 @@ namespace MainPanel.Code
                 }
                 else if (sockClient != null && sockClient.Connected)
                 {
-                    return WriteMultipleFiles(RegisterAddr, writeCount, Array.ConvertAll(data, v => (Int16)v));
+                    return WriteMultipleRegisterTcp(RegisterAddr, writeCount, Array.ConvertAll(data, v => (Int16)v));
                 }
             }
             catch (System.Exception ex)
@@ -1064,13 +1047,10 @@ namespace MainPanel.Code
         {
             byte[] tx_buf = new byte[9 + writeCount * 2];
             byte[] rx_buf = new byte[8];
-            string[] rxString = new string[8]; //上位机接收到的数据
 
             ushort CRCReg;
             byte txmsglen = 0;
-            DateTime tn = DateTime.Now;
-            tn.ToLocalTime();
-            int writeNum = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
+            int deviceAddr = Convert.ToInt32(SetParameter.SetParameterHandle.deviceAddrNumerUpd.Value);
             try
             {
                 if (sp.IsOpen)
@@ -1079,8 +1059,8 @@ namespace MainPanel.Code
                         return UNKOWNERROR;
 
 
-                    tx_buf[0] = (byte)writeNum;
-                    tx_buf[1] = (byte)0x10;
+                    tx_buf[0] = (byte)deviceAddr;
+                    tx_buf[1] = 0x10;
                     tx_buf[2] = (byte)((RegisterAddr >> 8) & 0xff);
                     tx_buf[3] = (byte)(RegisterAddr & 0xff);
                     tx_buf[4] = (byte)((writeCount >> 8) & 0xff);
@@ -1095,7 +1075,7 @@ namespace MainPanel.Code
                     }
 
                     txmsglen = (byte)(writeCount * 2 + 7);
-                    CRCReg = CRC16(tx_buf, (txmsglen));
+                    CRCReg = CRC16(tx_buf, txmsglen);
                     tx_buf[txmsglen] = (byte)(CRCReg & 0xff);
                     tx_buf[txmsglen + 1] = (byte)((CRCReg >> 8) & 0xff);
 
@@ -1150,7 +1130,7 @@ namespace MainPanel.Code
 
                         if (tx_buf[0] == rx_buf[0])
                         {
-                            CRCReg = CRC16(rx_buf, (6));
+                            CRCReg = CRC16(rx_buf, 6);
                             if (((byte)(CRCReg & 0xff) == rx_buf[6] && (byte)(CRCReg >> 8 & 0xff) == rx_buf[7]))
                             {
                                 PrintModbusTxRxMsg(rx_buf, 8, "Rx:");
@@ -1179,7 +1159,7 @@ namespace MainPanel.Code
                 }
                 else if(sockClient!=null && sockClient.Connected)
                 {
-                    return WriteMultipleFiles(RegisterAddr, writeCount, data);
+                    return WriteMultipleRegisterTcp(RegisterAddr, writeCount, data);
                 }
             }
                 
@@ -1226,7 +1206,7 @@ namespace MainPanel.Code
             for (int i = 0; i < len; i++)
             {
                 MsgStr = Convert.ToString(tx_buf[i], 16);
-                MsgStr = MsgStr.ToString().ToUpper().PadLeft(2, '0') + " ";
+                MsgStr = MsgStr.ToUpper().PadLeft(2, '0') + " ";
                 UartMsg = UartMsg + MsgStr;
             }
             SetParameter.SetParameterHandle.ShowMsgtxb.AppendText(UartMsg + "\r\n");
@@ -1818,7 +1798,7 @@ namespace MainPanel.Code
                 ProgressHandle.Show();
                 // PARALENGTH is a multiple of 100, so it is always a multiple of the 20-register
                 // step and MbAddr can reach it exactly.
-                int PARALENGTH = (int)ModbusRW.AllRegister * 100;
+                int PARALENGTH = ModbusRW.AllRegister * 100;
                 ProgressHandle.progressBar1.Minimum = 0;
                 ProgressHandle.progressBar1.Maximum = 100;
                 short writeRegCount = 20;
@@ -1842,7 +1822,7 @@ namespace MainPanel.Code
                             MbStatus = WriteRegister(MbAddr, ModbusRW.MbData[MbAddr]);
                         // The first failed write stops the loop. MbAddr then holds the start of
                         // the failed chunk.
-                        if (MbStatus != 0)
+                        if (MbStatus != SUCCESS)
                             break;
                         // Percentage done after this chunk. Example: PARALENGTH 100 and MbAddr 40
                         // with step 20 give 60.
@@ -2454,7 +2434,6 @@ namespace MainPanel.Code
                 if (!control.Name.Contains("_"))
                     return -1;
                 offset = Convert.ToInt32(control.Name.Split(new char[] { '_' })[1]);
-                ushort[] readRegValue = new ushort[20];//临时存储用
 
                 if (control is TextBox)
                 {
@@ -2511,7 +2490,7 @@ namespace MainPanel.Code
 
                     // Radio entries are RadioConfig items: the button is checked only when the
                     // register equals Mbvalue.
-                    Mbaddr = (int)((UserContrlHandle.RadioConfig)MbArray[offset]).MbAddr;
+                    Mbaddr = ((UserContrlHandle.RadioConfig)MbArray[offset]).MbAddr;
                     value = ((UserContrlHandle.RadioConfig)MbArray[offset]).Mbvalue;
                     if (MbData[Mbaddr] < 0)
                         return -1;
