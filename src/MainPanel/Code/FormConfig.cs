@@ -37,22 +37,21 @@ namespace MainPanel.Code
         /// </summary>
         public void ctrlInfo(Control ctrl, System.Collections.Generic.List<CtrlRect> oldctrl)
         {
-            foreach (Control oldctrl1 in ctrl.Controls)
+            foreach (Control child in ctrl.Controls)
             {
                 CtrlRect controlrec;
-                controlrec.Left = oldctrl1.Left;
-                controlrec.Top = oldctrl1.Top;
-                controlrec.Width = oldctrl1.Width;
-                controlrec.Height = oldctrl1.Height;
-                controlrec.FontSize = oldctrl1.Font.Size;
-                controlrec.Left = oldctrl1.Left;
+                controlrec.Left = child.Left;
+                controlrec.Top = child.Top;
+                controlrec.Width = child.Width;
+                controlrec.Height = child.Height;
+                controlrec.FontSize = child.Font.Size;
 
 
 
                 oldctrl.Add(controlrec); 
-                if(oldctrl1.Controls.Count > 0)
+                if(child.Controls.Count > 0)
                 {
-                    ctrlInfo(oldctrl1, oldctrl);
+                    ctrlInfo(child, oldctrl);
                 }
             
             }
@@ -127,22 +126,20 @@ namespace MainPanel.Code
         /// </summary>
         public void formAutosize(Control grb)
         {
-            // oldctrl is a static field that is set when it is declared, so it is not null unless
-            // something assigns null to it.
-            System.Collections.Generic.List<CtrlRect> oldctrl = Mainpicgbx;
+            // Mainpicgbx is a static field that is set when it is declared, so it is not null
+            // unless something assigns null to it.
             ctrlno = 0;
-            if (oldctrl == null)
+            if (Mainpicgbx == null)
                 return;
             if(grb.Name == "Mainpicgbx")
             {
-                CtrlAutoSize(grb, oldctrl);
+                CtrlAutoSize(grb, Mainpicgbx);
             }
             else if(grb.Name == "TSeries")
             {
                 // TSeries keeps its own recorded list, so the two containers never read each
                 // other's layout entries.
-                System.Collections.Generic.List<CtrlRect> oldctrlMotion = TSeriesHandle;
-                CtrlAutoSize(grb, oldctrlMotion);
+                CtrlAutoSize(grb, TSeriesHandle);
             }
         }
     }
@@ -195,27 +192,27 @@ namespace MainPanel.Code
                 UserContrlHandle.SpecialFunConfig.Language = Convert.ToInt16(CurrentParameter);
 
                 GetIniValue(section, "COM", out CurrentParameter);
-                RtConfig.com = CurrentParameter.ToString();
+                RtConfig.com = CurrentParameter;
 
                 GetIniValue(section, "BaudRate", out CurrentParameter);
-                RtConfig.BaudRate = CurrentParameter.ToString();
+                RtConfig.BaudRate = CurrentParameter;
 
                 GetIniValue(section, "IPAddr", out CurrentParameter);
-                RtConfig.IPAddr = CurrentParameter.ToString();
+                RtConfig.IPAddr = CurrentParameter;
 
                 GetIniValue(section, "Port", out CurrentParameter);
-                RtConfig.Port = CurrentParameter.ToString();
+                RtConfig.Port = CurrentParameter;
 
                 GetIniValue(section, "ProductName", out CurrentParameter);
-                SetParameter.SetParameterHandle.DriverNametxb.Text = CurrentParameter.ToString();
+                SetParameter.SetParameterHandle.DriverNametxb.Text = CurrentParameter;
 
                 GetIniValue(section, "Path", out CurrentParameter);
-                SetParameter.currentPath = Convert.ToString(CurrentParameter);
+                SetParameter.currentPath = CurrentParameter;
 
                 GetIniValue(section, "AutoUpdate", out CurrentParameter);
                 // Any text other than exactly "True" means false. This matches what
                 // Convert.ToString(bool) writes in SaveParameter.
-                UserContrlHandle.SpecialFunConfig.AutoUpdate = CurrentParameter == "True" ? true:false;
+                UserContrlHandle.SpecialFunConfig.AutoUpdate = CurrentParameter == "True";
             }
 
         }
@@ -234,10 +231,10 @@ namespace MainPanel.Code
             if (File.Exists(FileName1))
             {
                 GetAdmValue(section, "ID", out CurrentParameter);
-                AdministratorEnter.id = CurrentParameter.ToString();
+                AdministratorEnter.id = CurrentParameter;
 
                 GetAdmValue(section, "Password", out CurrentParameter);
-                AdministratorEnter.pwds = CurrentParameter.ToString();
+                AdministratorEnter.pwds = CurrentParameter;
             }
         }
 
@@ -285,22 +282,22 @@ namespace MainPanel.Code
             int reg = 0;
             int vals;
             short[] wdata = new short[2];
-            var cmbx_s = (TextBox)sender;
+            var txb = (TextBox)sender;
 
-            Form Nameform = cmbx_s.FindForm();
+            Form Nameform = txb.FindForm();
 
             // The text box name must have the form "prefix_N". N indexes the address table of the
             // form the box is on.
-            indexes = Convert.ToInt32(cmbx_s.Name.Split('_')[1]);
+            indexes = Convert.ToInt32(txb.Name.Split('_')[1]);
 
             if(e.KeyCode == Keys.Enter)
             {
                 // Text that is not a number counts as 0 here; the numeric check below then resets
                 // it to "0".
-                int.TryParse(cmbx_s.Text, out tbxfocus[1]);
+                int.TryParse(txb.Text, out tbxfocus[1]);
                 if ((ModbusRW.sp.IsOpen ) || (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected))
                 {
-                    if (!(cmbx_s.ReadOnly))     
+                    if (!(txb.ReadOnly))     
                     {
                         // Both Enter and LostFocus can fire for one edit. Index 0 is not updated
                         // after a write, so leaving the box after Enter sends the same value a
@@ -316,21 +313,21 @@ namespace MainPanel.Code
                                 reg = UserContrlHandle.TSeriesForm_TxbMbArr[indexes];
                             }
 
-                            if (!isNumberic(cmbx_s.Text))
+                            if (!isNumberic(txb.Text))
                             {
-                                cmbx_s.Text = "0";
+                                txb.Text = "0";
                                 return;
                             }
 
-                            vals = Convert.ToInt32(cmbx_s.Text);
+                            vals = Convert.ToInt32(txb.Text);
 
                             // A 32-bit value is split across two consecutive registers, low word
                             // first. For example, 70000 (0x00011170) becomes 0x1170 at reg and
                             // 0x0001 at reg+1. The local copy in MbData is updated before the
                             // write so it stays the same as the device.
-                            if ((cmbx_s.Tag as string) == "uint32"
-                            || (cmbx_s.Tag as string) == "UInt32"
-                            || (cmbx_s.Tag as string) == "int32")
+                            if ((txb.Tag as string) == "uint32"
+                            || (txb.Tag as string) == "UInt32"
+                            || (txb.Tag as string) == "int32")
                             {
                                 wdata[0] = (short)(vals & 0xffff);
                                 wdata[1] = (short)(vals >> 16 & 0xffff);
@@ -424,19 +421,19 @@ namespace MainPanel.Code
             int reg = 0;
             int vals;
             short[] wdata = new short[2];
-            var cmbx_s = (TextBox)sender;
+            var txb = (TextBox)sender;
 
-            Form Nameform = cmbx_s.FindForm();
+            Form Nameform = txb.FindForm();
 
-            indexes = Convert.ToInt32(cmbx_s.Name.Split('_')[1]);
+            indexes = Convert.ToInt32(txb.Name.Split('_')[1]);
 
             
-                if (!int.TryParse(cmbx_s.Text, out tbxfocus[1]))
+                if (!int.TryParse(txb.Text, out tbxfocus[1]))
                     return;
                
                 if ((ModbusRW.sp.IsOpen) || (ModbusRW.sockClient != null && ModbusRW.sockClient.Connected))
                 {
-                    if (!(cmbx_s.ReadOnly))     
+                    if (!(txb.ReadOnly))     
                     {
                         if (((tbxfocus[0] != tbxfocus[1])))
                         {
@@ -451,10 +448,10 @@ namespace MainPanel.Code
                                
                             }
 
-                            vals = Convert.ToInt32(cmbx_s.Text);
+                            vals = Convert.ToInt32(txb.Text);
 
-                            if ((cmbx_s.Tag as string) == "UInt32"
-                            || (cmbx_s.Tag as string) == "int32")
+                            if ((txb.Tag as string) == "UInt32"
+                            || (txb.Tag as string) == "int32")
                             {
                                 wdata[0] = (short)(vals & 0xffff);
                                 wdata[1] = (short)(vals >> 16 & 0xffff);
@@ -714,10 +711,10 @@ namespace MainPanel.Code
         /// </summary>
         public static void Delay(int milliSecond)
         {
-            int star = Environment.TickCount;
+            int start = Environment.TickCount;
             do
             {
-            } while (Math.Abs(Environment.TickCount - star) < milliSecond);   //从star time 开始延时milliSecond(ms)
+            } while (Math.Abs(Environment.TickCount - start) < milliSecond);   //从start time 开始延时milliSecond(ms)
 
         }
 
