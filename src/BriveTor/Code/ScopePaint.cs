@@ -111,7 +111,7 @@ namespace BriveTor.Code
         public void CurrentStep()
         {
             double internalTime = 0;
-            int con = Convert.ToInt16(ScopeHandle.scopeform.numericUpDown1.Value);
+            int interval = Convert.ToInt16(ScopeHandle.scopeform.numericUpDown1.Value);
             int dataLength = XmltoScope.samLength / 2;
             double[] registerValue = new double[XmltoScope.samLength / 2];
             double[] registerValue2 = new double[XmltoScope.samLength / 2];
@@ -130,7 +130,7 @@ namespace BriveTor.Code
                         // DRV400 drives report firmware at or above 102 before the driver ID is
                         // checked; only then can a listed ID switch the plot to 150 paired
                         // samples.
-                        if (reg1[0] >= 100 + 2)
+                        if (reg1[0] >= 102)
                         {
                             modbusRWcs.ReadRegister(DRIVER_ID, 1, reg1);
                             // Only IDs in the three ranges 0x300-0x307, 0x310-0x317 and
@@ -203,7 +203,7 @@ namespace BriveTor.Code
                     // usually already cleared on the first read.
                     FormConfig.Delay((int)xM);
                     Boolean stepFlag = true;
-                    int varcont = 0;
+                    int pollCount = 0;
 
                     // Polls up to 20 times 5 ms after the initial delay; if the flag is still
                     // non-zero the run is abandoned with a timeout message and nothing is plotted.
@@ -219,8 +219,8 @@ namespace BriveTor.Code
                         else
                         {
                             FormConfig.Delay(5);
-                            varcont++;
-                            if (varcont >= 20)
+                            pollCount++;
+                            if (pollCount >= 20)
                             {
                                 stepFlag = false;
                                 ScopeHandle.scopeform.Cursor = Cursors.Default;
@@ -322,10 +322,10 @@ namespace BriveTor.Code
                     // scaled over the plotted points alone.
                     Array.Resize(ref registerValue, dataLength);
                     Array.Resize(ref registerValue2, dataLength);
-                    myPane.YAxis.Scale.Min = (double)registerValue.Min();
+                    myPane.YAxis.Scale.Min = registerValue.Min();
                     // The top is padded by 5 so a trace at its maximum is not drawn on the chart
                     // border.
-                    myPane.YAxis.Scale.Max = (double)(registerValue.Max() + 5);
+                    myPane.YAxis.Scale.Max = registerValue.Max() + 5;
                     // A flat trace would give a zero range and a zero major step, so a fixed -5..5
                     // window with step 1 is used instead.
                     if (Math.Abs(registerValue.Max() - registerValue.Min()) == 0)
@@ -341,8 +341,8 @@ namespace BriveTor.Code
                     }
 
                     //-----------------------------------右轴---------------------------------
-                    myPane.Y2Axis.Scale.Min = (double)registerValue2.Min();
-                    myPane.Y2Axis.Scale.Max = (double)(registerValue2.Max() + 5);
+                    myPane.Y2Axis.Scale.Min = registerValue2.Min();
+                    myPane.Y2Axis.Scale.Max = registerValue2.Max() + 5;
 
                     if (Math.Abs(registerValue2.Max() - registerValue2.Min()) == 0)
                     {
@@ -364,7 +364,7 @@ namespace BriveTor.Code
                     // hold at least 150 entries.
                     for (int i = 0; i < dataLength; i++)
                     {
-                        time[i] = (double)XmltoScope.DriverInternalTime * i;
+                        time[i] = XmltoScope.DriverInternalTime * i;
                         list.Add(time[i], registerValue[i]);
                         list2.Add(time[i], registerValue2[i]);
                     }
@@ -402,7 +402,7 @@ namespace BriveTor.Code
         {
             double internalTime = 0;
 
-            int con = Convert.ToInt16(ScopeHandle.scopeform.numericUpDown1.Value);
+            int interval = Convert.ToInt16(ScopeHandle.scopeform.numericUpDown1.Value);
             double[] registerValue = new double[XmltoScope.samLength / 2];
             double[] registerValue2 = new double[XmltoScope.samLength / 2];
             ushort[] reg1 = new ushort[2];
@@ -501,7 +501,7 @@ namespace BriveTor.Code
                     modbusRWcs.WriteRegister(XmltoScope.sampleRateModbusAddr, sample);
 
                     // Runs once unless MultiplySample is set; with it set, this repeats until
-                    // Sampleflag is cleared from outside, sleeping con ms between runs on the
+                    // Sampleflag is cleared from outside, sleeping interval ms between runs on the
                     // calling thread.
                     while (Sampleflag)
                     {
@@ -512,7 +512,7 @@ namespace BriveTor.Code
                         modbusRWcs.WriteRegister(XmltoScope.SampleModbusAddr, 1);
                         FormConfig.Delay((int)xM);
                         Boolean sampleFlag = true;
-                        int varcont = 0;
+                        int pollCount = 0;
                         // Polls up to 20 times 10 ms; on timeout the whole method returns, which
                         // also ends a multi-sample run.
                         while (sampleFlag)
@@ -527,8 +527,8 @@ namespace BriveTor.Code
                             else
                             {
                                 FormConfig.Delay(10);
-                                varcont++;
-                                if (varcont >= 20)
+                                pollCount++;
+                                if (pollCount >= 20)
                                 {
                                     sampleFlag = false;
                                     ScopeHandle.scopeform.Cursor = Cursors.Default;
@@ -608,8 +608,8 @@ namespace BriveTor.Code
 
                         Array.Resize(ref registerValue, dataLength);
                         Array.Resize(ref registerValue2, dataLength);
-                        myPane.YAxis.Scale.Min = (double)registerValue.Min();
-                        myPane.YAxis.Scale.Max = (double)(registerValue.Max() + 5);
+                        myPane.YAxis.Scale.Min = registerValue.Min();
+                        myPane.YAxis.Scale.Max = registerValue.Max() + 5;
 
                         if (Math.Abs(registerValue.Max() - registerValue.Min()) == 0)
                         {
@@ -623,8 +623,8 @@ namespace BriveTor.Code
                         }
 
                         //-----------------------------------右轴---------------------------------
-                        myPane.Y2Axis.Scale.Min = (double)registerValue2.Min();
-                        myPane.Y2Axis.Scale.Max = (double)(registerValue2.Max() + 5);
+                        myPane.Y2Axis.Scale.Min = registerValue2.Min();
+                        myPane.Y2Axis.Scale.Max = registerValue2.Max() + 5;
 
                         if (Math.Abs(registerValue2.Max() - registerValue2.Min()) == 0)
                         {
@@ -646,9 +646,9 @@ namespace BriveTor.Code
                         {
                             // Time of each point includes the divisor so the axis is in ms.
                             // Example: internal time 0.05 and sample 4 put point 10 at 2.0.
-                            time[i] = (double)XmltoScope.DriverInternalTime * i * sample;
-                            list.Add((double)time[i], registerValue[i]);
-                            list2.Add((double)time[i], registerValue2[i]);
+                            time[i] = XmltoScope.DriverInternalTime * i * sample;
+                            list.Add(time[i], registerValue[i]);
+                            list2.Add(time[i], registerValue2[i]);
                         }
 
                         // Unlike CurrentStep, curves carry the channel names so the legend shows
@@ -673,7 +673,7 @@ namespace BriveTor.Code
                         {
                             Sampleflag = false;
                         }
-                        Thread.Sleep(con);
+                        Thread.Sleep(interval);
                         ScopeHandle.scopeform.Cursor = Cursors.Default;
                     }
                     ScopeHandle.scopeform.Cursor = Cursors.Default;
