@@ -112,14 +112,13 @@ namespace MainPanel.Code
                 DirectoryInfo directory = new DirectoryInfo(path[i]);
                 string partname = directory.Name;
                 SetParameter.SetParameterHandle.treeView1.Nodes.Add(partname, partname, 0);
-                TreeNode mNode = new TreeNode(partname);
                 // The node just added sits at index i because the tree starts empty and folders
                 // are added in order.
-                mNode = SetParameter.SetParameterHandle.treeView1.Nodes[i];
+                TreeNode mNode = SetParameter.SetParameterHandle.treeView1.Nodes[i];
                 mNode.SelectedImageIndex = 0;
-                foreach (var i2 in directory.GetFiles())
+                foreach (var file in directory.GetFiles())
                 {
-                    string tempname = i2.Name; ;
+                    string tempname = file.Name;
                     // The last four characters are dropped on the assumption of a ".xml"
                     // extension. A file name shorter than four characters throws.
                     TreeNode node = new TreeNode(tempname.Remove(tempname.Length - 4, 4));
@@ -1924,7 +1923,7 @@ namespace MainPanel.Code
                             int idex = int.Parse(itemNode.Attributes["numericUpdID"].Value);
                             if (idex < numericUpDowns.Length)
                             {
-                                numericUpDowns[idex].Value = (decimal)int.Parse(itemNode.Attributes["Parameter"].Value);
+                                numericUpDowns[idex].Value = int.Parse(itemNode.Attributes["Parameter"].Value);
                                 // Labels come from autoLblGroup, not from the labels parameter.
                                 // The caller must assign autoLblGroup first, as ScopeInit does
                                 // just before this call.
@@ -2480,8 +2479,8 @@ namespace MainPanel.Code
                     }
                     else if (itemNode.Name.Equals("TableHeader"))
                     {
-                        string tabeliD = itemNode.Attributes["tableID"].InnerText;
-                        switch (tabeliD)
+                        string tableID = itemNode.Attributes["tableID"].InnerText;
+                        switch (tableID)
                         {
                             case "0":
                                 {
@@ -2697,8 +2696,8 @@ namespace MainPanel.Code
                 {
                     // Invalid Base64 throws FormatException, which is shown in a message box.
                     byte[] bt = Convert.FromBase64String(rt.InnerText);
-                    MemoryStream kk = new MemoryStream();
-                    kk.Write(bt, 0, bt.Length);
+                    MemoryStream ms = new MemoryStream();
+                    ms.Write(bt, 0, bt.Length);
                 }
             }
             catch (Exception ex)
